@@ -1877,4 +1877,77 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
 
         return sReturn;
     }
+
+    string LoadVerbalOrder(string patientNo, string visitSlNo, string doctorCode, DateTime visitDate, string mode)
+    {
+        IPVerbalOrderBLL objVerbal = new IPVerbalOrderBLL();
+        GenFunction genFun = new GenFunction();
+        DataTable dt = objVerbal.GetVerbalOrders(patientNo, visitSlNo, doctorCode, visitDate, mode);
+        if (dt.Rows.Count == 0)
+        {
+            return "";
+        }
+        StringBuilder sbOrder = new StringBuilder();
+        sbOrder.AppendLine("<div class='DashContent' style='margin-bottom: 0px;' >");
+        sbOrder.AppendLine("<table class='TableData FS11 TableDataHover' style='width:100%;'>");
+        sbOrder.AppendLine("<tr>");
+        sbOrder.AppendLine("<td class='TableHead'>Sl#</td>");
+        sbOrder.AppendLine("<td class='TableHead'>Date and Time</td>");
+        sbOrder.AppendLine("<td class='TableHead'>Order</td>");
+        sbOrder.AppendLine("<td class='TableHead'>Ordered By</td>");
+        sbOrder.AppendLine("<td class='TableHead'>Entered By</td>");
+        sbOrder.AppendLine("</tr>");
+        int iIndex = 0;
+        foreach (DataRow dr in dt.Rows)
+        {
+            iIndex = iIndex + 1;
+            sbOrder.AppendLine("<tr>");
+            sbOrder.AppendLine("<td class='TableData'>" + iIndex + "</td>");
+            sbOrder.AppendLine("<td class='TableData'>" + genFun.GetDateString(Conversions.ToDate(dr["VOD_DATE"]), "dd/MM/yyyy hh:mm:ss tt") + "</td>");
+            sbOrder.AppendLine("<td class='TableData' style='word-break: break-word;'>" + HttpUtility.HtmlEncode(Conversions.ToString(dr["VOC_ORDER"])) + "</td>");
+            sbOrder.AppendLine("<td class='TableData'>" + (Information.IsDBNull(dr["DocName"]) ? "" : HttpUtility.HtmlEncode(dr["SalutAlias"] + ". " + dr["DocName"])) + "</td>");
+            sbOrder.AppendLine("<td class='TableData'>" + (Information.IsDBNull(dr["UserName"]) ? "" : HttpUtility.HtmlEncode(Conversions.ToString(dr["UserName"]))) + "</td>");
+            sbOrder.AppendLine("</tr>");
+        }
+        sbOrder.AppendLine("</table>");
+        sbOrder.AppendLine("</div>");
+        return sbOrder.ToString();
+    }
+
+    string GenerateSpecialCareInstructionsList(string ipNo, DateTime date)
+    {
+        IPSpecialCareInstructionsBLL objSpecialCare = new IPSpecialCareInstructionsBLL();
+        GenFunction genFun = new GenFunction();
+        DataTable dt = objSpecialCare.GetSpecialCareInstructions(ipNo, date);
+        if (dt.Rows.Count == 0)
+        {
+            return "";
+        }
+        StringBuilder sbCare = new StringBuilder();
+        sbCare.AppendLine("<div class='TSDashBoard W98 LGBorder LGShadow'>");
+        sbCare.AppendLine("<h4>Special Care Instructions</h4>");
+        sbCare.AppendLine("<div class='DashContent' style='margin-bottom: 0px;' >");
+        sbCare.AppendLine("<table class='TableData FS11 TableDataHover' style='width:100%;'>");
+        sbCare.AppendLine("<tr>");
+        sbCare.AppendLine("<td class='TableHead'>Sl#</td>");
+        sbCare.AppendLine("<td class='TableHead'>Time</td>");
+        sbCare.AppendLine("<td class='TableHead'>Instruction</td>");
+        sbCare.AppendLine("<td class='TableHead'>Entered By</td>");
+        sbCare.AppendLine("</tr>");
+        int iIndex = 0;
+        foreach (DataRow dr in dt.Rows)
+        {
+            iIndex = iIndex + 1;
+            sbCare.AppendLine("<tr>");
+            sbCare.AppendLine("<td class='TableData'>" + iIndex + "</td>");
+            sbCare.AppendLine("<td class='TableData'>" + genFun.GetDateString(Conversions.ToDate(dr["SCD_DATE"]), "hh:mm:ss tt") + "</td>");
+            sbCare.AppendLine("<td class='TableData' style='word-break: break-word;'>" + HttpUtility.HtmlEncode(Conversions.ToString(dr["SCC_INSTRUCTION"])) + "</td>");
+            sbCare.AppendLine("<td class='TableData'>" + (Information.IsDBNull(dr["UserName"]) ? "" : HttpUtility.HtmlEncode(Conversions.ToString(dr["UserName"]))) + "</td>");
+            sbCare.AppendLine("</tr>");
+        }
+        sbCare.AppendLine("</table>");
+        sbCare.AppendLine("</div>");
+        sbCare.AppendLine("</div>");
+        return sbCare.ToString();
+    }
 }

@@ -1,5 +1,5 @@
-using Cylaza.Sysatro.CAS.Core;
-using Cylaza.Sysatro.CAS.Domain;
+using Cylaza.Mediware.CAS.Core;
+using Cylaza.Mediware.CAS.Domain;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using System;
@@ -14,6 +14,16 @@ using System.Web.SessionState;
 
 public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSessionState
 {
+  protected System.Web.UI.WebControls.Literal ltrSummary;
+
+  protected void Page_Load(object sender, EventArgs e)
+  {
+    if (this.Request["IpNo"] != null)
+      ltrSummary.Text = IPTreatmentSummary(this.Request["pt_no"], this.Request["DoCode"], this.Request["OpnKey"], this.Request["PrescCapital"], this.Request["AllData"]);
+    else
+      ltrSummary.Text = LoadTreatment_Summary(this.Request["pt_no"], this.Request["DoCode"], this.Request["OpnKey"], this.Request["VisitNo"], this.Request["MultiVitals"]);
+  }
+
   private string LoadTreatment_Summary(string sPatientNo, string sDoctor, string sOpnKey, string VisitNo = "", string MultiVitals = "")
   {
     string result;
@@ -954,7 +964,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
           if (patientComorbidities.Rows.Count > 0)
           {
             cellHtml = string.Empty;
-            if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(patientComorbidities.AsEnumerable().ElementAtOrDefault<DataRow>(index)["CBC_CODE"])))
+            if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(patientComorbidities.AsEnumerable().ElementAtOrDefault<DataRow>(0)["CBC_CODE"])))
             {
               stringBuilder.AppendLine("<td class='SubText' style='height:12px;padding-top:4px;color:#fff;'>Comorbidities</td>");
               foreach (DataRow dataRow in patientComorbidities.Rows)
@@ -1143,6 +1153,11 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
       result = null;
     }
     return result;
+  }
+
+  private string GetPeriodType(EMRItemDto.PeriodTypes periodType)
+  {
+    return Enum.IsDefined(typeof(EMRItemDto.PeriodTypes), periodType) ? periodType.ToString() : "";
   }
 
   private static string EncodeText(object value)

@@ -1,0 +1,7 @@
+namespace Cylaza.Mediware.CAS.Domain
+{
+    public class HospitalSettingsDto
+    {
+        public string DefaultUnitOfTemp { get; set; } = "";
+    }
+}

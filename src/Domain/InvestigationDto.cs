@@ -1,0 +1,11 @@
+namespace Cylaza.Mediware.CAS.Domain
+{
+    public class InvestigationDto
+    {
+        public enum InvestigationType
+        {
+            AllInvestigation,
+            All
+        }
+    }
+}
