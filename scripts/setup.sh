@@ -38,7 +38,7 @@ start_database()
     su postgres -c "psql -qtAc \"SELECT 1 FROM pg_roles WHERE rolname = 'cas'\"" | grep -q 1 \
         || su postgres -c "psql -qc \"CREATE ROLE cas LOGIN PASSWORD 'cas'\""
     if [ "${RESET_DB:-0}" = "1" ]; then
-        su postgres -c "dropdb --if-exists cas"
+        su postgres -c "dropdb --if-exists --force cas"
     fi
     if ! su postgres -c "psql -qtAc \"SELECT 1 FROM pg_database WHERE datname = 'cas'\"" | grep -q 1; then
         su postgres -c "createdb -O cas cas"
