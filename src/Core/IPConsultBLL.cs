@@ -9,7 +9,8 @@ namespace Cylaza.Mediware.CAS.Core
         public IPConsultDto GetIPConsultation(long opnKey)
         {
             IPConsultDto ipConsult = new IPConsultDto();
-            DataTable dt = new ClassDbFunctions().GetDataTable("SELECT C.DO_CODE, C.VSD_DATE, C.PT_NO, C.OPN_KEY, C.VSD_SLNO, C.IPOTHRDIAGNOSIS, C.IPOTHRADVICE, C.IPOTHRINVESTIGATION" +
+            ClassDbFunctions db = new ClassDbFunctions();
+            DataTable dt = db.GetDataTable("SELECT C.DO_CODE, C.VSD_DATE, C.PT_NO, C.OPN_KEY, C.VSD_SLNO, C.IPOTHRDIAGNOSIS, C.IPOTHRADVICE, C.IPOTHRINVESTIGATION" +
                 " FROM IPCONSULTATION C WHERE C.OPN_KEY = @opnkey", "opnkey", opnKey);
             if (dt.Rows.Count > 0)
             {

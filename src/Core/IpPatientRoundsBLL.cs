@@ -7,7 +7,8 @@ namespace Cylaza.Mediware.CAS.Core
         // mode "A": admission notes; mode "S": consultation ('C') and progress ('P') notes with the care plan.
         public DataTable GetRoundsofDoctor(string opnKey, string patientNo, int iRoundNo, string mode, string ipNo, string sFromDate, string sToDate, string sShowAll)
         {
-            return new ClassDbFunctions().GetDataTable("SELECT R.IRD_ROUNDSDATE, C.VSD_DATE, R.IRC_NOTETYPE, R.IRC_REMARKS, R.IRC_PAIN, R.IRC_SLEEP, R.IRC_MOTION, R.IRC_URINE," +
+            ClassDbFunctions db = new ClassDbFunctions();
+            return db.GetDataTable("SELECT R.IRD_ROUNDSDATE, C.VSD_DATE, R.IRC_NOTETYPE, R.IRC_REMARKS, R.IRC_PAIN, R.IRC_SLEEP, R.IRC_MOTION, R.IRC_URINE," +
                 " R.IRC_DRAINAGE, R.IRN_DRAINAGEVOL, R.IRC_DRESSING, D.DO_NAME AS DOC_NAME, D.SAC_ALIAS, U.US_NAME AS Username," +
                 " R.IRC_DIET, R.IRN_PAINSCORE, R.IRC_NUTRITION, R.IRC_POSTED, R.IRC_DESIRED, R.IRC_CAREPLAN" +
                 " FROM IPROUNDS R LEFT JOIN IPCONSULTATION C ON C.OPN_KEY = R.OPN_KEY" +

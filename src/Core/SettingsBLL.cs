@@ -9,7 +9,8 @@ namespace Cylaza.Mediware.CAS.Core
         public HospitalSettingsDto GetHospitalSettings()
         {
             HospitalSettingsDto hospitalSettings = new HospitalSettingsDto();
-            DataTable dt = new ClassDbFunctions().GetDataTable("SELECT DEFAULTUNITOFTEMP FROM HOSPITALSETTINGS ORDER BY HS_ID LIMIT 1");
+            ClassDbFunctions db = new ClassDbFunctions();
+            DataTable dt = db.GetDataTable("SELECT DEFAULTUNITOFTEMP FROM HOSPITALSETTINGS ORDER BY HS_ID LIMIT 1");
             if (dt.Rows.Count > 0)
             {
                 hospitalSettings.DefaultUnitOfTemp = dt.Rows[0]["DEFAULTUNITOFTEMP"].ToString();
@@ -20,7 +21,8 @@ namespace Cylaza.Mediware.CAS.Core
         public DoctorSettingsDto GetDoctorSettings(string doctorCode)
         {
             DoctorSettingsDto doctorSettings = new DoctorSettingsDto();
-            DataTable dt = new ClassDbFunctions().GetDataTable("SELECT ENABLEDUPLICATEPRESCRIPTION, HIDEPRESCRIPTIONCOLUMNS, ENABLETEXTSELECTION FROM DOCTORSETTINGS WHERE DO_CODE = @docode", "docode", doctorCode);
+            ClassDbFunctions db = new ClassDbFunctions();
+            DataTable dt = db.GetDataTable("SELECT ENABLEDUPLICATEPRESCRIPTION, HIDEPRESCRIPTIONCOLUMNS, ENABLETEXTSELECTION FROM DOCTORSETTINGS WHERE DO_CODE = @docode", "docode", doctorCode);
             if (dt.Rows.Count > 0)
             {
                 doctorSettings.EnableDuplicatePrescription = Convert.ToBoolean(dt.Rows[0]["ENABLEDUPLICATEPRESCRIPTION"]);

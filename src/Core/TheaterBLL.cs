@@ -6,7 +6,8 @@ namespace Cylaza.Mediware.CAS.Core
     {
         public DataTable GetMasterData(string ipNo, string patientNo, string sReqNo, string sStatus, string sHoCode)
         {
-            return new ClassDbFunctions().GetDataTable("SELECT S.SRC_REQNO AS ReqNo, S.SRC_SURGERYNAME AS SurgeryName, S.SRC_SURGERYCODE AS SurgeryCode," +
+            ClassDbFunctions db = new ClassDbFunctions();
+            return db.GetDataTable("SELECT S.SRC_REQNO AS ReqNo, S.SRC_SURGERYNAME AS SurgeryName, S.SRC_SURGERYCODE AS SurgeryCode," +
                 " NULL AS SurgeryType, NULL AS SurgeryTypeCode, S.DO_CODE AS DoctorCode, D.DO_NAME AS DoctorName, NULL AS Priority, NULL AS AnsType," +
                 " S.SRC_SURGERYDATE AS SurgeryDate, NULL AS AnsTypeCode, S.SRC_REMARKS AS Remarks, '' AS Saved, '' AS Removed, NULL AS RQ_STATUS," +
                 " S.SRC_REQUESTSTATUS AS RequestStatus, NULL AS WoundLevel, NULL AS PaymentType, NULL AS SurgeryDuration, NULL AS SurgeryCptCode," +
@@ -22,7 +23,8 @@ namespace Cylaza.Mediware.CAS.Core
 
         public string GetAssessmentEnabled()
         {
-            DataTable dt = new ClassDbFunctions().GetDataTable("SELECT THEATREASSESSMENT FROM HOSPITALSETTINGS ORDER BY HS_ID LIMIT 1");
+            ClassDbFunctions db = new ClassDbFunctions();
+            DataTable dt = db.GetDataTable("SELECT THEATREASSESSMENT FROM HOSPITALSETTINGS ORDER BY HS_ID LIMIT 1");
             if (dt.Rows.Count > 0)
             {
                 return dt.Rows[0]["THEATREASSESSMENT"].ToString();
