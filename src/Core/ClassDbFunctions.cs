@@ -1,7 +1,6 @@
 using System;
 using System.Configuration;
 using System.Data;
-using System.Globalization;
 using Npgsql;
 
 namespace Cylaza.Mediware.CAS.Core
@@ -31,7 +30,7 @@ namespace Cylaza.Mediware.CAS.Core
 
         public string GetDateString(DateTime value, string format)
         {
-            return value.ToString(format, CultureInfo.InvariantCulture);
+            return new GenFunction().GetDateString(value, format);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace Cylaza.Mediware.CAS.Core
         {
             string folder = Path.Combine(HttpRuntime.AppDomainAppPath, "App_Data");
             Directory.CreateDirectory(folder);
-            File.AppendAllText(Path.Combine(folder, "ErrorLog.txt"), DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + " " + message + Environment.NewLine + ex + Environment.NewLine);
+            File.AppendAllText(Path.Combine(folder, "ErrorLog.txt"), GetDateString(DateTime.Now, "dd/MM/yyyy hh:mm:ss tt") + " " + message + Environment.NewLine + ex + Environment.NewLine);
         }
     }
 }
