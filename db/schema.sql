@@ -306,10 +306,10 @@ CREATE TABLE dialysisprescription
     prc_heparenmodel varchar(1) NOT NULL DEFAULT 'N',
     acc_desc varchar(100),
     acc_type varchar(100),
-    prn_dosage numeric NOT NULL DEFAULT 0,
-    prn_infuicion numeric NOT NULL DEFAULT 0,
-    prn_pumpspeed numeric NOT NULL DEFAULT 0,
-    prn_dialysate numeric NOT NULL DEFAULT 0,
+    prn_dosage numeric,
+    prn_infuicion numeric,
+    prn_pumpspeed numeric,
+    prn_dialysate numeric,
     dpc_hbv varchar(1) NOT NULL DEFAULT 'N',
     dpd_hbv_date timestamp,
     dpc_hcv varchar(1) NOT NULL DEFAULT 'N',
@@ -408,7 +408,7 @@ CREATE TABLE ipmedicinerequest
     imc_periodtype varchar(1),
     imc_remarks text,
     imc_status varchar(1) NOT NULL DEFAULT 'N',
-    adv_status smallint NOT NULL CHECK (adv_status BETWEEN 1 AND 5)
+    adv_status smallint NOT NULL
 );
 
 CREATE TABLE ipmultidosage
@@ -438,7 +438,7 @@ CREATE TABLE ipprescriptionapproval
     apr_route varchar(50),
     apr_period numeric,
     apr_remarks text,
-    adv_status smallint NOT NULL CHECK (adv_status BETWEEN 1 AND 5)
+    adv_status smallint NOT NULL
 );
 
 -- IP rounds: vitals, investigation orders, nurses' notes, verbal orders, special care instructions, dynamic forms.

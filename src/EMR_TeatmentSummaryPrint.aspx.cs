@@ -249,7 +249,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                             sbBody.AppendLine(Conversions.ToString("<div class='SubText'> " + dr["ALGYTYPE"] + " </div><br />"));
                         }
 
-                        sbBody.AppendLine("<div class='divArticle' >" + iIndex + ". " + Strings.StrConv(Conversions.ToString(dr["OtherAllergy"]), VbStrConv.ProperCase) + "</div>");
+                        sbBody.AppendLine("<div class='divArticle' >" + iIndex + ". " + HttpUtility.HtmlEncode(Strings.StrConv(Conversions.ToString(dr["OtherAllergy"]), VbStrConv.ProperCase)) + "</div>");
                         iIndex = iIndex + 1;
                     }
                 }
@@ -265,7 +265,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                             sbBody.AppendLine(Conversions.ToString("<div class='SubText'> " + dr["ALGYTYPE"] + " </div><br />"));
                         }
 
-                        sbBody.AppendLine("<div class='divArticle' >" + iIndex + ". " + Strings.StrConv(Conversions.ToString(dr["OtherAllergy"]), VbStrConv.ProperCase) + "</div>");
+                        sbBody.AppendLine("<div class='divArticle' >" + iIndex + ". " + HttpUtility.HtmlEncode(Strings.StrConv(Conversions.ToString(dr["OtherAllergy"]), VbStrConv.ProperCase)) + "</div>");
                         iIndex = iIndex + 1;
                     }
                 }
@@ -280,7 +280,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                             sbBody.AppendLine(Conversions.ToString("<div class='SubText'> " + dr["ALGYTYPE"] + " </div><br />"));
                         }
 
-                        sbBody.AppendLine("<div class='divArticle' >" + iIndex + ". " + Strings.StrConv(Conversions.ToString(dr["OtherAllergy"]), VbStrConv.ProperCase) + "</div>");
+                        sbBody.AppendLine("<div class='divArticle' >" + iIndex + ". " + HttpUtility.HtmlEncode(Strings.StrConv(Conversions.ToString(dr["OtherAllergy"]), VbStrConv.ProperCase)) + "</div>");
                         iIndex = iIndex + 1;
                     }
                 }
@@ -295,7 +295,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                             sbBody.AppendLine(Conversions.ToString("<div class='SubText'> " + dr["ALGYTYPE"] + " </div><br />"));
                         }
 
-                        sbBody.AppendLine("<div class='divArticle' >" + iIndex + ". " + Strings.StrConv(Conversions.ToString(dr["OtherAllergy"]), VbStrConv.ProperCase) + "</div>");
+                        sbBody.AppendLine("<div class='divArticle' >" + iIndex + ". " + HttpUtility.HtmlEncode(Strings.StrConv(Conversions.ToString(dr["OtherAllergy"]), VbStrConv.ProperCase)) + "</div>");
                         iIndex = iIndex + 1;
                     }
                 }
@@ -310,7 +310,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                             sbBody.AppendLine(Conversions.ToString("<div class='SubText'> " + dr["ALGYTYPE"] + " </div><br />"));
                         }
 
-                        sbBody.AppendLine("<div class='divArticle' >" + iIndex + ". " + Strings.StrConv(Conversions.ToString(dr["OtherAllergy"]), VbStrConv.ProperCase) + "</div>");
+                        sbBody.AppendLine("<div class='divArticle' >" + iIndex + ". " + HttpUtility.HtmlEncode(Strings.StrConv(Conversions.ToString(dr["OtherAllergy"]), VbStrConv.ProperCase)) + "</div>");
                         iIndex = iIndex + 1;
                     }
                 }
@@ -1190,7 +1190,11 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                                 }
                                 sbBody.AppendLine(Conversions.ToString("<td class='TableData'>" + sms + "</td>"));
                             }
-                            if (sms == "") sbBody.AppendLine(Conversions.ToString("<td class='TableData'></td>"));
+                            if (sms == "")
+                            {
+                                if (!(IsHidePrescriptionColumns)) sbBody.AppendLine("<td class='TableData' style='text-align:center'>" + patDose + " </td>");
+                                sbBody.AppendLine(Conversions.ToString("<td class='TableData'></td>"));
+                            }
 
                         }
                         else
@@ -1209,6 +1213,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
 
 
                         sbBody.AppendLine(Conversions.ToString("" + "<td class='TableData'>" + (Information.IsDBNull(dr["Remarks"]) ? "" : HttpUtility.HtmlEncode(Conversions.ToString(dr["Remarks"]))) + "</td>"));
+                        s = "";
                         if (Operators.ConditionalCompareObjectEqual(dr["ADV_STATUS"], 1, false))
                         {
                             s = "Stop";
@@ -1319,6 +1324,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                             if (!IsHidePrescriptionColumns) sbBody.AppendLine(Conversions.ToString("" + "<td " + color + " class='TableData'>" + (Information.IsDBNull(dr["Period"]) ? "" : dr["Period"]) + "</td>"));
 
                             sbBody.AppendLine(Conversions.ToString("" + "<td " + color + " class='TableData'>" + (Information.IsDBNull(dr["Remarks"]) ? "" : HttpUtility.HtmlEncode(Conversions.ToString(dr["Remarks"]))) + "</td>"));
+                            s = "";
                             if (Operators.ConditionalCompareObjectEqual(dr["ADV_STATUS"], 1, false))
                             {
                                 s = "Stop";
@@ -1662,7 +1668,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
             {
                 if (!genFun.ConvertToDate(Request["AdmitDate"], ref dAdmitDate, "dd/MM/yyyy"))
                 {
-                    dIpDate = DateTime.Today;
+                    dAdmitDate = DateTime.Today;
                 }
                 dtInv = (DataTable)objInv.LoadInvestigations(0, InvestigationDto.InvestigationType.All, Request["IpNo"], Conversions.ToString(dAdmitDate), Conversions.ToString(DateTime.Today), Request["DoCode"]);
             }

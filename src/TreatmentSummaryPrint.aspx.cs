@@ -56,7 +56,6 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
       }
       else if (opConsultDto.Complaints.Length > 0)
       {
-        stringBuilder.AppendLine(" <table class='TableData' style='width:100%;'>");
         stringBuilder.AppendLine("   <tr>");
         stringBuilder.AppendLine("   <td colspan='2' class='PrintSubTitle'>Complaints</td>");
         stringBuilder.AppendLine("   </tr>");
@@ -113,7 +112,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
           lastRepKey = Conversions.ToString(Interaction.IIf(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["EDC_REPKEY"])), (object) "", RuntimeHelpers.GetObjectValue(dataRow["EDC_REPKEY"])));
         }
       }
-      else if (opConsultDto.Complaints.Length > 0)
+      else if (compExam.Rows.Count > 0 && opConsultDto.Complaints.Length > 0)
       {
         stringBuilder.AppendLine("<tr><td  class='PrintSubTitle'>Chief Complaints</td><td>&nbsp;</td></tr>");
         stringBuilder.AppendLine(string.Concat(new object[3]
@@ -131,7 +130,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
       {
         foreach (DataRow dataRow in reviewItems.Rows)
         {
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td align='left' style='white-space:normal;'>", dataRow["DESCRIPTION"]), (object) "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td align='left' style='white-space:normal;'>", dataRow["DESCRIPTION"]), (object) "</td>")));
           stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td align='left' style='white-space:normal;'>", (object) EncodeText(dataRow["REMARKS"])), (object) "</td></tr>")));
         }
       }
@@ -345,7 +344,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
         stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["HEADC"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Head Circum</td><td>  <b> ", lastVitals["HEADC"]), (object) " cm </b></td></tr>") : ""));
         stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["BIRTHWEIGHT"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Birth Weight</td><td>  <b> ", lastVitals["BIRTHWEIGHT"]), (object) " kg </b></td></tr>") : ""));
         stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["WAISTC"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Waist Circum</td><td>  <b> ", lastVitals["WAISTC"]), (object) " cm </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["HIPC"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Hip Circum</td><td>  <b> ", lastVitals["HIPC"]), (object) " cm </b></td></tr") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["HIPC"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Hip Circum</td><td>  <b> ", lastVitals["HIPC"]), (object) " cm </b></td></tr>") : ""));
         stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["MIDARMC"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Mid-arm Circumference</td><td>  <b> ", lastVitals["MIDARMC"]), (object) " cm </b></td></tr>") : ""));
         stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["HEADNECKC"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Head Neck Circumference</td><td>  <b> ", lastVitals["HEADNECKC"]), (object) " cm </b></td></tr>") : ""));
         stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["SPO2"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>SpO<sub>2</sub></td><td>  <b> ", lastVitals["SPO2"]), (object) " % </b></td></tr>") : ""));
@@ -612,7 +611,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
       foreach (DataRow dataRow in otherAllergies.Rows)
       {
         stringBuilder.AppendLine("    <tr>");
-        stringBuilder.AppendLine("   <td style='white-space:normal;color: rgb(255, 68, 68);'>" + Conversions.ToString(otherAllergyNo) + ". " + Strings.StrConv(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(dataRow["ALGYTYPE"], (object) " ("), dataRow["OtherAllergy"]), (object) ") ")), VbStrConv.ProperCase, 0) + "</td>");
+        stringBuilder.AppendLine("   <td style='white-space:normal;color: rgb(255, 68, 68);'>" + Conversions.ToString(otherAllergyNo) + ". " + HttpUtility.HtmlEncode(Strings.StrConv(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(dataRow["ALGYTYPE"], (object) " ("), dataRow["OtherAllergy"]), (object) ") ")), VbStrConv.ProperCase, 0)) + "</td>");
         stringBuilder.AppendLine("   </tr>");
         ++otherAllergyNo;
       }
@@ -696,7 +695,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
           stringBuilder.AppendLine("<tr><td  class='PrintSubTitle'>Remarks</td><td>&nbsp;</td></tr>");
           stringBuilder.AppendLine("<tr><td colspan='2' align='left' style='white-space:pre-wrap;'>" + HttpUtility.HtmlEncode(opConsultDto.DisposalRemarks.Trim()) + "</td></tr>");
         }
-        stringBuilder.AppendLine(" </table'>");
+        stringBuilder.AppendLine(" </table>");
       }
       var referenceBll = new ReferenceBLL();
       var references = referenceBll.GetReferenceItems(sPatientNo, opConsultDto.DoctorCode, opConsultDto.VisitDate, "", "", "", "");
@@ -856,15 +855,15 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
           stringBuilder.AppendLine("<table class='TableData' style='width:100%;border:none;' cellspacing='0' cellpadding='0'>");
           cellHtml = Conversions.ToString(!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_STARTDATE"])) ? (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToDate(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_STARTDATE"]).ToString("dd/MM/yyyy", (IFormatProvider) CultureInfo.InvariantCulture) + "</td>") : (object) "");
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dialysis Start Date:&nbsp</b></td" + cellHtml + "</tr>");
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dialysis Start Date:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
           cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DFC_DESC"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DFC_DESC"]) + "</td>"));
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dialysis Frequency:&nbsp</b></td" + cellHtml + "</tr>");
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dialysis Frequency:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
           cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPN_DRYWEIGHT"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPN_DRYWEIGHT"]) + "&nbspKg</td>"));
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dry Weight:&nbsp</b></td" + cellHtml + "</tr>");
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dry Weight:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
           if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DTC_CODE"])))
           {
@@ -877,70 +876,70 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
           else
             cellHtml = string.Empty;
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dialysis Type:&nbsp</b></td" + cellHtml + "</tr>");
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dialysis Type:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
           cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DTC_DESC"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DTC_DESC"]) + "</td>"));
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dialyzer Type:&nbsp</b></td" + cellHtml + "</tr>");
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dialyzer Type:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
           cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPN_DURATION"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPN_DURATION"]) + "&nbspHours</td>"));
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Duration:&nbsp</b></td" + cellHtml + "</tr>");
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Duration:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
           cellHtml += Operators.CompareString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRC_HEPARENMODEL"].ToString(), "Y", false) == 0 ? "<td>Yes</td>" : "";
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Heparin Model:&nbsp</b></td" + cellHtml + "</tr>");
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Heparin Model:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
           cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["ACC_DESC"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["ACC_DESC"]) + "</td>"));
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Anticoagulation:&nbsp</b></td" + cellHtml + "</tr>");
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Anticoagulation:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
           cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["ACC_TYPE"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["ACC_TYPE"]) + "</td>"));
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Anticoagulation Type:&nbsp</b></td" + cellHtml + "</tr>");
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Anticoagulation Type:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
           cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DOSAGE"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DOSAGE"]) + "</td>"));
-          if (Conversions.ToBoolean(Operators.AndObject((object) (Operators.CompareString(cellHtml, string.Empty, false) != 0), Operators.CompareObjectNotEqual(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DOSAGE"], (object) 0, false))))
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dosage:&nbsp</b></td" + cellHtml + "</tr>");
+          if (Operators.CompareString(cellHtml, string.Empty, false) != 0 && Conversions.ToBoolean(Operators.CompareObjectNotEqual(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DOSAGE"], (object) 0, false)))
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dosage:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
           cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_INFUICION"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_INFUICION"]) + "&nbspml/hour</td>"));
-          if (Conversions.ToBoolean(Operators.AndObject((object) (Operators.CompareString(cellHtml, string.Empty, false) != 0), Operators.CompareObjectNotEqual(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_INFUICION"], (object) 0, false))))
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Infusion:&nbsp</b></td" + cellHtml + "</tr>");
+          if (Operators.CompareString(cellHtml, string.Empty, false) != 0 && Conversions.ToBoolean(Operators.CompareObjectNotEqual(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_INFUICION"], (object) 0, false)))
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Infusion:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
           cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_PUMPSPEED"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_PUMPSPEED"]) + "&nbspml/s</td>"));
-          if (Conversions.ToBoolean(Operators.AndObject((object) (Operators.CompareString(cellHtml, string.Empty, false) != 0), Operators.CompareObjectNotEqual(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_PUMPSPEED"], (object) 0, false))))
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Blood Flow Rate:&nbsp</b></td" + cellHtml + "</tr>");
+          if (Operators.CompareString(cellHtml, string.Empty, false) != 0 && Conversions.ToBoolean(Operators.CompareObjectNotEqual(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_PUMPSPEED"], (object) 0, false)))
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Blood Flow Rate:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
           cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DIALYSATE"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DIALYSATE"]) + "&nbspml/s</td>"));
-          if (Conversions.ToBoolean(Operators.AndObject((object) (Operators.CompareString(cellHtml, string.Empty, false) != 0), Operators.CompareObjectNotEqual(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DIALYSATE"], (object) 0, false))))
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dialysate Flow Rate:&nbsp</b></td" + cellHtml + "</tr>");
+          if (Operators.CompareString(cellHtml, string.Empty, false) != 0 && Conversions.ToBoolean(Operators.CompareObjectNotEqual(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DIALYSATE"], (object) 0, false)))
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dialysate Flow Rate:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
           if (Operators.CompareString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPC_HBV"].ToString(), "Y", false) == 0)
           {
             if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HBV_DATE"])))
               cellHtml = "<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToDate(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HBV_DATE"]).ToString("dd/MM/yyyy", (IFormatProvider) CultureInfo.InvariantCulture) + "</td>";
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>HBsAg:&nbsp</b>Yes&nbsp&nbsp&nbsp&nbsp</td" + cellHtml + "</tr>");
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>HBsAg:&nbsp</b>Yes&nbsp&nbsp&nbsp&nbsp</td>" + cellHtml + "</tr>");
           }
           cellHtml = string.Empty;
           if (Operators.CompareString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPC_HCV"].ToString(), "Y", false) == 0)
           {
             if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HCV_DATE"])))
               cellHtml = "<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToDate(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HCV_DATE"]).ToString("dd/MM/yyyy", (IFormatProvider) CultureInfo.InvariantCulture) + "</td>";
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>HCV:&nbsp</b>Yes&nbsp&nbsp&nbsp&nbsp</td" + cellHtml + "</tr>");
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>HCV:&nbsp</b>Yes&nbsp&nbsp&nbsp&nbsp</td>" + cellHtml + "</tr>");
           }
           cellHtml = string.Empty;
           if (Operators.CompareString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPC_HIV"].ToString(), "Y", false) == 0)
           {
             if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HIV_DATE"])))
               cellHtml = "<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToDate(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HIV_DATE"]).ToString("dd/MM/yyyy", (IFormatProvider) CultureInfo.InvariantCulture) + "</td>";
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>HIV:&nbsp</b>Yes&nbsp&nbsp&nbsp&nbsp</td" + cellHtml + "</tr>");
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>HIV:&nbsp</b>Yes&nbsp&nbsp&nbsp&nbsp</td>" + cellHtml + "</tr>");
           }
           cellHtml = string.Empty;
           if (Operators.CompareString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPC_HBSAB"].ToString(), "Y", false) == 0)
           {
             if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HBSAB_DATE"])))
               cellHtml = "<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToDate(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HBSAB_DATE"]).ToString("dd/MM/yyyy", (IFormatProvider) CultureInfo.InvariantCulture) + "</td>";
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>HBsAb:&nbsp</b>Yes&nbsp&nbsp&nbsp&nbsp</td" + cellHtml + "</tr>");
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>HBsAb:&nbsp</b>Yes&nbsp&nbsp&nbsp&nbsp</td>" + cellHtml + "</tr>");
           }
           cellHtml = string.Empty;
           if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DVC_PATIENTSTATUS"])))
@@ -955,11 +954,11 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
             cellHtml = "<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + cellHtml + "</td>";
           }
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Patient Status:&nbsp</b></td" + cellHtml + "</tr>");
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Patient Status:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
           cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRC_REMARK"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + EncodeText(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRC_REMARK"]) + "</td>"));
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
-            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Remarks:&nbsp</b></td" + cellHtml + "</tr>");
+            stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Remarks:&nbsp</b></td>" + cellHtml + "</tr>");
           DataTable patientComorbidities = new DialysisBLL().GetPatientCommorbidities(sPatientNo);
           if (patientComorbidities.Rows.Count > 0)
           {
@@ -1104,7 +1103,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
           else
             stringBuilder.AppendLine("<td>&nbsp;</td>");
           if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["Additives"])))
-            stringBuilder.AppendLine("<td style='text-align: left;'>" + dataRow["Additives"] + "</td>");
+            stringBuilder.AppendLine("<td style='text-align: left;'>" + EncodeText(dataRow["Additives"]) + "</td>");
           else
             stringBuilder.AppendLine("<td>&nbsp;</td>");
           if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["OrderedDRName"])))

@@ -23,6 +23,7 @@ namespace TreatmentSummary.Tests
             PageFixture.Execute("INSERT INTO userprofile VALUES ('IU31', 'Ravi Kumar', 'RK');" +
                 "INSERT INTO ipdiagnosis (opn_key, ip_no, pt_no, icd_level, icd_code, icd_desc) VALUES (3001, 'IPN301', 'IP301', 1, 'J18.9', 'Lobar pneumonia');" +
                 "INSERT INTO allergy (pt_no, allergykind, genericname) VALUES ('IP301', 'D', 'penicillin');" +
+                "INSERT INTO allergy (pt_no, allergykind, allergytype, otherallergy) VALUES ('IP301', 'X', 'E', 'dust & mites');" +
                 "INSERT INTO iprounds (opn_key, ip_no, pt_no, do_code, us_code, ird_roundsdate, irc_notetype, irc_remarks) VALUES" +
                 " (3001, 'IPN301', 'IP301', 'ID31', 'IU31', '2024-05-10 09:40', 'C', 'Cough for three days')," +
                 " (3001, 'IPN301', 'IP301', 'ID31', 'IU31', '2024-05-10 18:00', 'P', 'Fever settling');" +
@@ -41,6 +42,7 @@ namespace TreatmentSummary.Tests
             Assert.Contains("10/05/2024</span><span style='margin-left:5px;display:inline-block;'>    Dr. Meera Nair</span>", html);
             Assert.Contains("J18.9 - Lobar pneumonia </div>", html);
             Assert.Contains("<div class='divArticle' >1. Penicillin</div>", html);
+            Assert.Contains("<div class='divArticle' >1. Dust &amp; Mites</div>", html);
             Assert.Contains("<h4>Consultation Notes : Doctor</h4>", html);
             Assert.Contains("Cough for three days", html);
             Assert.Contains("<h4>Progress Notes : Doctor</h4>", html);
@@ -107,6 +109,7 @@ namespace TreatmentSummary.Tests
                 " (3031, 'ID35', '2024-05-10 11:30', 'P', 'Y', 'M331', 'crocin', 'paracetamol', 2)," +
                 " (3031, 'ID35', '2024-05-10 11:30', 'N', 'Y', 'M332', 'monocef', 'ceftriaxone', 2)," +
                 " (3031, 'ID35', '2024-05-10 11:30', 'E', 'N', 'M333', 'pan', 'pantoprazole', 1)," +
+                " (3031, 'ID35', '2024-05-10 11:30', 'E', 'Y', 'M334', 'emeset', 'ondansetron', 0)," +
                 " (3032, 'ID35', '2024-05-11 12:15', 'P', 'Y', 'M331', 'crocin', 'paracetamol', 2);");
 
             string changed = PageFixture.Get("IpNo=IPN331&pt_no=IP331&DoCode=ID34&OpnKey=3031");
@@ -117,6 +120,7 @@ namespace TreatmentSummary.Tests
             Assert.Contains("<td  class='TableData'>Paracetamol (Crocin)</td>", changed);
             Assert.Contains("<td style='color: rgb(28, 182, 71);' class='TableData'>Ceftriaxone (Monocef)</td>", changed);
             Assert.Contains("<td style='color: rgb(156, 93, 35);' class='TableData'>Pantoprazole (Pan)</td>", changed);
+            Assert.Contains("Ondansetron (Emeset)</td>\n<td  class='TableData'>0</td>" + string.Concat(System.Linq.Enumerable.Repeat("\n<td  class='TableData'></td>", 5)) + "\n</tr>", changed);
             Assert.Contains("<td style='color: rgb(156, 93, 35);' >[Cancelled]</td>\n<td style='color: rgb(28, 182, 71);' >[New]</td>", changed);
             Assert.DoesNotContain(">Prescription Approved.</caption>", changed);
 
@@ -159,7 +163,8 @@ namespace TreatmentSummary.Tests
                 " (3051, 'ID37', '2024-05-10 10:00', 'M353', 'DOLO', 'PARACETAMOL', 'N', 3)," +
                 " (3051, 'ID37', '2024-05-10 10:00', 'M354', 'LASIX', 'FUROSEMIDE', 'N', 4)," +
                 " (3051, 'ID37', '2024-05-10 10:00', 'M355', 'EMESET', 'ONDANSETRON', 'N', 5)," +
-                " (3051, 'ID37', '2024-05-10 10:00', 'M356', 'AZEE', 'AZITHROMYCIN', 'C', 2);");
+                " (3051, 'ID37', '2024-05-10 10:00', 'M356', 'AZEE', 'AZITHROMYCIN', 'C', 2)," +
+                " (3051, 'ID37', '2024-05-10 10:00', 'M357', 'ZINCOVIT', 'ZINC', 'C', 0);");
 
             string html = PageFixture.Get("IpNo=IPN351&pt_no=IP351&DoCode=ID37&OpnKey=3051");
             string capital = PageFixture.Get("IpNo=IPN351&pt_no=IP351&DoCode=ID37&OpnKey=3051&PrescCapital=Y");
@@ -172,6 +177,8 @@ namespace TreatmentSummary.Tests
             Assert.Contains("<td class='TableData'>Stop After Course</td>", html);
             Assert.Contains("<td class='TableData'>Stat & Continue</td>", html);
             Assert.Contains("<td class='TableData'>Stat</td>", html);
+            Assert.Contains("<td class='TableData'>Zinc (Zincovit)</td>\n<td class='TableData' style='text-align:center'>0 </td>\n<td class='TableData'></td>\n<td class='TableData'></td>\n" +
+                "<td class='TableData' style='text-align:left'> </td>\n<td class='TableData'></td>\n<td class='TableData'></td>\n</tr>", html);
             Assert.DoesNotContain("AMOXICILLIN (MOXBRAND)", html);
             Assert.Contains("<td class='TableData'>AMOXICILLIN (MOXBRAND)</td>", capital);
         }

@@ -28,6 +28,8 @@ namespace TreatmentSummary.Tests
                 "INSERT INTO opinvestigation (opn_key, pt_no, do_code, description, cpt) VALUES (2001, 'OP201', 'OD20', 'complete blood count', '85025');" +
                 "INSERT INTO opprescription (opn_key, vsnorder, itemcode, genericname, medicinename, dosage, uom, frequency) VALUES (2001, 1, 'OPM201', 'paracetamol', 'panadol', 500, 'mg', 'TDS');" +
                 "INSERT INTO allergy (pt_no, allergykind, genericname) VALUES ('OP201', 'D', 'penicillin');" +
+                "INSERT INTO allergy (pt_no, allergykind, allergytype, otherallergy) VALUES ('OP201', 'X', 'F', 'shellfish & nuts');" +
+                "INSERT INTO erinfusion (opn_key, fluidname, additives) VALUES (2001, 'Normal saline', 'KCl 20 mmol & MgSO4');" +
                 "INSERT INTO visitrequest (pt_no, do_code, visittypecode, vreqbydate, vreqtodate, doctorto, mhc_desc) VALUES ('OP201', 'OD20', 'R', '2024-03-10 10:00', '2024-03-12', 'OD21', 'City Clinic OP201');" +
                 "INSERT INTO observationnotes (pt_no, visitno, do_code, ond_time, onc_obsernotes) VALUES ('OP201', 'OV201', 'OD20', '2024-03-10 11:00', 'Stable overnight OP201');" +
                 "INSERT INTO opdischarge (pt_no, visitno, odc_docode, odc_disdate, odc_distype, odc_remarks) VALUES ('OP201', 'OV201', 'OD20', '2024-03-10 12:00', 'R', 'Home care OP201');");
@@ -43,6 +45,8 @@ namespace TreatmentSummary.Tests
             Assert.Contains("Paracetamol (Panadol)</td>", html);
             Assert.Contains("<td class='TableData'>TDS</td>", html);
             Assert.Contains("1. Penicillin</td>", html);
+            Assert.Contains("1. Food (Shellfish &amp; Nuts) </td>", html);
+            Assert.Contains(">KCl 20 mmol &amp; MgSO4</td>", html);
             Assert.Contains("<td class='TableData'> Dr. Samir Khan</td>", html);
             Assert.Contains("City Clinic OP201", html);
             Assert.Contains("Stable overnight OP201", html);
@@ -148,11 +152,11 @@ namespace TreatmentSummary.Tests
         }
 
         [Fact]
-        public void Dialysis_TwoRequestsAndOneComorbidity_PrintsBoth()
+        public void Dialysis_TwoRequestsAndOneComorbidity_PrintsBoth_EmptyDosageLeftOut()
         {
             AddConsult(2071, "OP271", "OV271", "OD29", "", "");
             PageFixture.Execute(
-                "INSERT INTO dialysisprescription (opn_key, pt_no, dfc_desc) VALUES (2071, 'OP271', 'Twice weekly OP271'), (2071, 'OP271', 'Thrice weekly OP271');" +
+                "INSERT INTO dialysisprescription (opn_key, pt_no, dfc_desc, prn_dosage) VALUES (2071, 'OP271', 'Twice weekly OP271', 500), (2071, 'OP271', 'Thrice weekly OP271', NULL);" +
                 "INSERT INTO comorbidity (cbc_code, cbc_description) VALUES ('OP271C', 'Hypertension OP271');" +
                 "INSERT INTO patientcomorbidity (pt_no, cbc_code) VALUES ('OP271', 'OP271C');");
 
@@ -160,6 +164,8 @@ namespace TreatmentSummary.Tests
 
             Assert.Contains("Twice weekly OP271</td>", html);
             Assert.Contains("Thrice weekly OP271</td>", html);
+            Assert.Equal(2, html.Split(new string[] { "Dosage:&nbsp" }, System.StringSplitOptions.None).Length);
+            Assert.Contains(">500</td></tr>", html);
             Assert.Contains("<b>Hypertension OP271&nbsp:</b>&nbspYes", html);
         }
 
