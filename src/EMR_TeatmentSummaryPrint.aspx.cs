@@ -36,10 +36,10 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
         IPConsultBLL ipConsultBLL = new IPConsultBLL();
 
         HospitalSettingsDto hospSetting = new HospitalSettingsDto();
-        SettingsBLL sBill = new SettingsBLL();
+        SettingsBLL objSettings = new SettingsBLL();
         DoctorBLL objDoctor = new DoctorBLL();
         DataTable dtDoctor = new DataTable();
-        doctorSettings = sBill.GetDoctorSettings(Request["DoCode"]);
+        doctorSettings = objSettings.GetDoctorSettings(Request["DoCode"]);
         if (doctorSettings.HidePrescriptionColumns) IsHidePrescriptionColumns = true;
         DateTime dIpDate = DateTime.Today;
         GenFunction genFun = new GenFunction();
@@ -75,7 +75,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
         try
         {
 
-            hospSetting = sBill.GetHospitalSettings();
+            hospSetting = objSettings.GetHospitalSettings();
             ipConsult = ipConsultBLL.GetIPConsultation(Convert.ToInt64(Math.Round(Conversion.Val(sOpnKey))));
 
             if (!((sOpnKey ?? "") == ("undefined" ?? "") | (sOpnKey ?? "") == ("" ?? "")) | (sAllData ?? "") == ("Y" ?? ""))
@@ -322,7 +322,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                 }
                 #endregion
 
-                var strOpnKey = "";
+                var strIpNo = "";
                 string docode1 = "";
 
                 if (!Information.IsNothing(Request.QueryString["DoCode"]))
@@ -337,13 +337,13 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                 }
 
                 genFun = new GenFunction();
-                string orucode = "";
-                DateTime sdaa = default(DateTime);
+                string sIpNumber = "";
+                DateTime dRequestSelDate = default(DateTime);
                 if (!Information.IsNothing(Request["SelDate"]))
                 {
-                    if (!genFun.ConvertToDate(Request["SelDate"], ref sdaa, "dd/MM/yyyy"))
+                    if (!genFun.ConvertToDate(Request["SelDate"], ref dRequestSelDate, "dd/MM/yyyy"))
                     {
-                        sdaa = default(DateTime);
+                        dRequestSelDate = default(DateTime);
                     }
                 }
                 if (!Information.IsNothing(Request["pt_no"]))
@@ -352,7 +352,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                 }
                 if (!Information.IsNothing(Request["IpNo"]))
                 {
-                    orucode = Request["IpNo"];
+                    sIpNumber = Request["IpNo"];
                 }
                 if (!Information.IsNothing(Session["HoCode"]))
                 {
@@ -369,7 +369,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                 DataTable dtMultiDose = new DataTable();
 
                 IpPatientRoundsBLL objIPRounds = new IpPatientRoundsBLL();
-                dt = objIPRounds.GetRoundsofDoctor("", ipConsult.PatientNo, 0, "A", orucode, "", "", "N");
+                dt = objIPRounds.GetRoundsofDoctor("", ipConsult.PatientNo, 0, "A", sIpNumber, "", "", "N");
 
                 if (dt != null && dt.Rows.Count > 0)
                 {
@@ -745,7 +745,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
 
                 ReferenceBLL objReference = new ReferenceBLL();
                 iCount = 0;
-                strOpnKey = "";
+                strIpNo = "";
                 docode = "";
 
                 if (!Information.IsNothing(Request.QueryString["DoCode"]))
@@ -754,14 +754,14 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                 }
                 if (!Information.IsNothing(Request["IpNo"]))
                 {
-                    strOpnKey = Request["IpNo"];
+                    strIpNo = Request["IpNo"];
                 }
 
                 genFun.ConvertToDate(ipConsult.VisitDate.ToString("dd/MM/yyyy"), ref dSelDate, "dd/MM/yyyy");
                 DateTime dFromDate = new DateTime();
                 dt.Clear();
                 dt.Reset();
-                dtReference = objReference.GetReferenceItems(sPatientNo, docode, dFromDate, "", "", "", strOpnKey);
+                dtReference = objReference.GetReferenceItems(sPatientNo, docode, dFromDate, "", "", "", strIpNo);
 
                 if (dtReference.Select("VISITTYPECODE<>'A'", "VREQBYDATE desc").Length > 0)
                 {
@@ -888,7 +888,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                 #endregion
 
                 #region"Care Plan"
-                bool z_careplan = false;
+                bool bCarePlanShown = false;
                 IpPatientRoundsBLL objRound = new IpPatientRoundsBLL();
                 if ((Conversion.Val(sOpnKey) > 0) | (sAllData ?? "") == ("Y" ?? ""))
                 {
@@ -897,7 +897,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                 if (dt != null && dt.Rows.Count > 0 && dt.Select("IRC_DIET is not null or irn_painscore<>0 or irc_nutrition  is not null or irc_posted  is not null or irc_desired  is not null or IRC_CAREPLAN  is not null", "").Length > 0)
                 {
 
-                    z_careplan = true;
+                    bCarePlanShown = true;
                     sbBody.AppendLine("<div class='TSDashBoard W98 LGBorder LGShadow W98'>");
                     sbBody.AppendLine("<h4>Care Plan</h4>");
 
@@ -1001,7 +1001,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                     sbBody.AppendLine("</table>");
                 }
 
-                if (dt.Rows.Count > 0 & z_careplan)
+                if (dt.Rows.Count > 0 & bCarePlanShown)
                 {
                     sbBody.AppendLine("</div>");
                     sbBody.AppendLine("</div>");
@@ -1152,34 +1152,34 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                             {
                                 drCMFromOrder = dtMultiDose.Select(Conversions.ToString("ItemCode='" + dr["ItemCode"] + "'"), "");
                             }
-                            string sms = "";
+                            string sFrequency = "";
                             string sdoses = "";
-                            bool bbln = true;
+                            bool bShowDoses = true;
                             if (drCMFromOrder != null && drCMFromOrder.Length > 0)
                             {
 
-                                int ccount = 0;
+                                int iDoseCount = 0;
                                 foreach (DataRow dataRow in drCMFromOrder)
                                 {
-                                    if (ccount == 0)
+                                    if (iDoseCount == 0)
                                     {
-                                        sms = Conversions.ToString(dataRow[7] + "  " + dataRow[3] + "  " + dataRow[5] + "<br/>");
+                                        sFrequency = Conversions.ToString(dataRow[7] + "  " + dataRow[3] + "  " + dataRow[5] + "<br/>");
                                     }
                                     else
                                     {
-                                        sms = Conversions.ToString(sms + dataRow[7] + "  " + dataRow[3] + "  " + dataRow[5] + "<br/>");
+                                        sFrequency = Conversions.ToString(sFrequency + dataRow[7] + "  " + dataRow[3] + "  " + dataRow[5] + "<br/>");
                                     }
-                                    ccount = ccount + 1;
+                                    iDoseCount = iDoseCount + 1;
                                     sdoses = Conversions.ToString(sdoses + dataRow["Dose"] + "<br/>");
                                     if (!(Conversion.Val(dataRow["Dose"]) > 0))
                                     {
-                                        bbln = false;
+                                        bShowDoses = false;
                                     }
                                 }
 
                                 if (!(IsHidePrescriptionColumns))
                                 {
-                                    if (bbln)
+                                    if (bShowDoses)
                                     {
                                         sbBody.AppendLine("<td class='TableData' style='text-align:center'>" + sdoses + " </td>");
                                     }
@@ -1188,9 +1188,9 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                                         sbBody.AppendLine("<td class='TableData' style='text-align:center'>" + patDose + " </td>");
                                     }
                                 }
-                                sbBody.AppendLine(Conversions.ToString("<td class='TableData'>" + sms + "</td>"));
+                                sbBody.AppendLine(Conversions.ToString("<td class='TableData'>" + sFrequency + "</td>"));
                             }
-                            if (sms == "")
+                            if (sFrequency == "")
                             {
                                 if (!(IsHidePrescriptionColumns)) sbBody.AppendLine("<td class='TableData' style='text-align:center'>" + patDose + " </td>");
                                 sbBody.AppendLine(Conversions.ToString("<td class='TableData'></td>"));
@@ -1583,16 +1583,16 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                     sCallFrom = Request["CallFrom"];
 
                     genFun.ConvertToDate(ipConsult.VisitDate.ToString("dd/MM/yyyy"), ref dSelDate, "dd/MM/yyyy");
-                    HtmlGenericControl vl = emrDyn.GetHTMLDataForDynamicDisplay(sIpNo, sMode, dSelDate, docode1, sCallFrom, "", sOpnKey, "");
-                    if (!(Information.IsNothing(vl)))
+                    HtmlGenericControl divDynamic = emrDyn.GetHTMLDataForDynamicDisplay(sIpNo, sMode, dSelDate, docode1, sCallFrom, "", sOpnKey, "");
+                    if (!(Information.IsNothing(divDynamic)))
                     {
-                        var strt = new StringWriter();
-                        var htw = new HtmlTextWriter(strt);
-                        vl.RenderControl(htw);
+                        var sw = new StringWriter();
+                        var htw = new HtmlTextWriter(sw);
+                        divDynamic.RenderControl(htw);
 
-                        if ((strt.ToString() ?? "") != ("" ?? "") && (strt.ToString().Trim() ?? "") != ("<div></div>" ?? ""))
+                        if ((sw.ToString() ?? "") != ("" ?? "") && (sw.ToString().Trim() ?? "") != ("<div></div>" ?? ""))
                         {
-                            sbBody.AppendLine(strt.ToString());
+                            sbBody.AppendLine(sw.ToString());
                         }
                     }
                 }
@@ -1602,9 +1602,9 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
 
                 if (!Information.IsNothing(Request["SelDate"]))
                 {
-                    if (!genFun.ConvertToDate(Request["SelDate"], ref sdaa, "dd/MM/yyyy"))
+                    if (!genFun.ConvertToDate(Request["SelDate"], ref dRequestSelDate, "dd/MM/yyyy"))
                     {
-                        sdaa = default(DateTime);
+                        dRequestSelDate = default(DateTime);
                     }
                 }
                 if (!Information.IsNothing(Request["pt_no"]))
@@ -1613,7 +1613,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                 }
                 if (!Information.IsNothing(Request["IpNo"]))
                 {
-                    orucode = Request["IpNo"];
+                    sIpNumber = Request["IpNo"];
                 }
                 if (!Information.IsNothing(Session["HoCode"]))
                 {
@@ -1627,19 +1627,19 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                 dt = new DataTable();
                 if ((sAllData ?? "") == ("Y" ?? ""))
                 {
-                    dt = objBll.GetEdnTypeofSavedData(sPtNo, "", "", sHOCode, orucode, sFormAction, DateTime.MinValue, "", "IP", "", "", "");
+                    dt = objBll.GetEdnTypeofSavedData(sPtNo, "", "", sHOCode, sIpNumber, sFormAction, DateTime.MinValue, "", "IP", "", "", "");
                 }
                 else
                 {
 
-                    dt = objBll.GetEdnTypeofSavedData(sPtNo, "", "", sHOCode, orucode, sFormAction, sdaa, "", "IP", "", "", sOpnKey);
+                    dt = objBll.GetEdnTypeofSavedData(sPtNo, "", "", sHOCode, sIpNumber, sFormAction, dRequestSelDate, "", "IP", "", "", sOpnKey);
                 }
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     for (iIndex = 0; iIndex <= dt.Rows.Count - 1; iIndex++)
                     {
                         objPGdto.EdnType = dt.Rows[iIndex]["EDN_TYPE"].ToString();
-                        objPGdto.IpNo = orucode ?? "";
+                        objPGdto.IpNo = sIpNumber ?? "";
                         objPGdto.OPIP = "IP";
                         objPGdto.VisitSlNo = "";
                         objPGdto.DoctorCode = Conversions.ToString(!Information.IsDBNull(dt.Rows[iIndex]["DO_CODE"]) ? dt.Rows[iIndex]["DO_CODE"].ToString() : "");
@@ -1699,14 +1699,14 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                 sbBody.AppendLine("</tr>");
             }
 
-            string strMessage = "";
+            string sProcName = "";
             string sPrevProcName = "";
             int iInvIndex = 0;
             DateTime dReqDate = default(DateTime);
-            DataRow[] drr = dtInv.Select("", "ReqDate desc,PROCNAME Asc");
-            for (int i = 0; i <= drr.Length - 1; i++)
+            DataRow[] drInv = dtInv.Select("", "ReqDate desc,PROCNAME Asc");
+            for (int i = 0; i <= drInv.Length - 1; i++)
             {
-                var dr = drr[i];
+                var dr = drInv[i];
                 if (!Information.IsDBNull(dr["DocName"]))
                 {
                     strCaption = Conversions.ToString(dr["DocName"]);
@@ -1715,8 +1715,8 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                 {
                     s = Conversions.ToString(dr["UserName"]);
                 }
-                strMessage = Conversions.ToString(Interaction.IIf(Information.IsDBNull(dr["PROCNAME"]), "", dr["PROCNAME"]));
-                if ((strMessage ?? "") != (sPrevProcName ?? ""))
+                sProcName = Conversions.ToString(Interaction.IIf(Information.IsDBNull(dr["PROCNAME"]), "", dr["PROCNAME"]));
+                if ((sProcName ?? "") != (sPrevProcName ?? ""))
                 {
                     sPrevProcName = Conversions.ToString(Interaction.IIf(Information.IsDBNull(dr["PROCNAME"]), "", dr["PROCNAME"]));
                     sbBody.AppendLine("<tr>");
