@@ -25,10 +25,8 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
 
         #region"objects"
         string sReturn = "";
-        EMRItemBLL emrDoc = new EMRItemBLL();
         DataTable dt = new DataTable();
         StringBuilder sbBody = new StringBuilder();
-        StringBuilder sReq = new StringBuilder();
 
         DoctorSettingsDto doctorSettings = new DoctorSettingsDto();
 
@@ -889,7 +887,6 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
 
                 #region"Care Plan"
                 bool bCarePlanShown = false;
-                IpPatientRoundsBLL objRound = new IpPatientRoundsBLL();
                 if ((Conversion.Val(sOpnKey) > 0) | (sAllData ?? "") == ("Y" ?? ""))
                 {
                     dt = objIPRounds.GetRoundsofDoctor(((sAllData ?? "") == ("Y" ?? "") ? "" : Conversions.ToString(ipConsult.OpnKey)), ipConsult.PatientNo, 0, "S", Conversions.ToString((sAllData ?? "") == ("Y" ?? "") ? Request["IpNo"] : ""), "", "", "N");
