@@ -50,8 +50,8 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
         stringBuilder.AppendLine("   </tr>");
         foreach (DataRow dataRow in compExam.Rows)
         {
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td>", dataRow["DESCRIPTION"]), (object) " "), Interaction.IIf(Conversion.Val(RuntimeHelpers.GetObjectValue(dataRow["Period"])) > 0.0, Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "(", dataRow["Period"]), (object) " "), (object) GetPeriodType((EMRItemDto.PeriodTypes) Conversions.ToInteger(dataRow["PERIODTYPE"]))), (object) ")"), (object) "")), (object) "</td>")));
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td style='white-space: pre-wrap;'>", (object) EncodeText(dataRow["REMARKS"])), (object) "</td></tr>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td>", dataRow["DESCRIPTION"]), " "), Interaction.IIf(Conversion.Val(dataRow["Period"]) > 0.0, Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("(", dataRow["Period"]), " "), GetPeriodType((EMRItemDto.PeriodTypes) Conversions.ToInteger(dataRow["PERIODTYPE"]))), ")"), "")), "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='white-space: pre-wrap;'>", EncodeText(dataRow["REMARKS"])), "</td></tr>")));
         }
       }
       else if (opConsultDto.Complaints.Length > 0)
@@ -61,9 +61,9 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
         stringBuilder.AppendLine("   </tr>");
         stringBuilder.AppendLine(string.Concat(new object[3]
         {
-          (object) "<tr><td colspan='2' align='left' style='white-space:pre-line;' >",
-          (object) HttpUtility.HtmlEncode(opConsultDto.Complaints),
-          (object) "</td></tr>"
+          "<tr><td colspan='2' align='left' style='white-space:pre-line;' >",
+          HttpUtility.HtmlEncode(opConsultDto.Complaints),
+          "</td></tr>"
         }));
       }
       var customItems = emrItemBll.LoadCompExam(Conversions.ToLong(sOpnKey), "10", "", "", "", "", 0);
@@ -71,8 +71,8 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
       {
         foreach (DataRow dataRow in customItems.Rows)
         {
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td  class='PrintSubTitle'>", dataRow["DESCRIPTION"]), (object) "</td><td>&nbsp;</td></tr>")));
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td colspan='2' align='left' style='white-space:normal;' >", (object) EncodeText(dataRow["REMARKS"])), (object) "</td></tr>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td  class='PrintSubTitle'>", dataRow["DESCRIPTION"]), "</td><td>&nbsp;</td></tr>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td colspan='2' align='left' style='white-space:normal;' >", EncodeText(dataRow["REMARKS"])), "</td></tr>")));
         }
       }
       var historyItems = emrItemBll.LoadCompExam(Conversions.ToLong(sOpnKey), "2", "", "", "", "", 0);
@@ -82,8 +82,8 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
       {
         foreach (DataRow dataRow in historyItems.Rows)
         {
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td  align='left'>", dataRow["DESCRIPTION"]), (object) "</td>")));
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td align='left' style='white-space:normal;' >", (object) EncodeText(dataRow["REMARKS"])), (object) "</td></tr>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td  align='left'>", dataRow["DESCRIPTION"]), "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td align='left' style='white-space:normal;' >", EncodeText(dataRow["REMARKS"])), "</td></tr>")));
         }
       }
       else if (opConsultDto.HistoryOfComplaints.Length > 0)
@@ -91,9 +91,9 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
         stringBuilder.AppendLine("<tr><td  class='PrintSubTitle'>History of Complaints</td><td>&nbsp;</td></tr>");
         stringBuilder.AppendLine(string.Concat(new object[3]
         {
-          (object) "<tr><td colspan='2' align='left' style='white-space:normal;' >",
-          (object) HttpUtility.HtmlEncode(opConsultDto.HistoryOfComplaints),
-          (object) "</td></tr>"
+          "<tr><td colspan='2' align='left' style='white-space:normal;' >",
+          HttpUtility.HtmlEncode(opConsultDto.HistoryOfComplaints),
+          "</td></tr>"
         }));
       }
       var allItems = emrItemBll.LoadCompExam(Conversions.ToLong(sOpnKey), (string) null, "", "", "", "", 0);
@@ -105,11 +105,11 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
       {
         foreach (DataRow dataRow in otherItems.Rows)
         {
-          if (Operators.ConditionalCompareObjectNotEqual(Interaction.IIf(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["EDC_REPKEY"])), (object) "", RuntimeHelpers.GetObjectValue(dataRow["EDC_REPKEY"])), (object) lastRepKey, false))
-            stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td  class='PrintSubTitle'>", dataRow["EDC_REPKEY"]), (object) "</td><td>&nbsp;</td></tr>")));
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td  align='left'>", dataRow["DESCRIPTION"]), (object) " "), Interaction.IIf(Conversion.Val(RuntimeHelpers.GetObjectValue(dataRow["Period"])) > 0.0, Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "(", dataRow["Period"]), (object) " "), (object) GetPeriodType((EMRItemDto.PeriodTypes) Conversions.ToInteger(dataRow["PERIODTYPE"]))), (object) ")"), (object) "")), (object) "</td>")));
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td align='left' style='white-space:normal;' >", (object) EncodeText(dataRow["REMARKS"])), (object) "</td></tr>")));
-          lastRepKey = Conversions.ToString(Interaction.IIf(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["EDC_REPKEY"])), (object) "", RuntimeHelpers.GetObjectValue(dataRow["EDC_REPKEY"])));
+          if (Operators.ConditionalCompareObjectNotEqual(Interaction.IIf(Information.IsDBNull(dataRow["EDC_REPKEY"]), "", dataRow["EDC_REPKEY"]), lastRepKey, false))
+            stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td  class='PrintSubTitle'>", dataRow["EDC_REPKEY"]), "</td><td>&nbsp;</td></tr>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td  align='left'>", dataRow["DESCRIPTION"]), " "), Interaction.IIf(Conversion.Val(dataRow["Period"]) > 0.0, Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("(", dataRow["Period"]), " "), GetPeriodType((EMRItemDto.PeriodTypes) Conversions.ToInteger(dataRow["PERIODTYPE"]))), ")"), "")), "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td align='left' style='white-space:normal;' >", EncodeText(dataRow["REMARKS"])), "</td></tr>")));
+          lastRepKey = Conversions.ToString(Interaction.IIf(Information.IsDBNull(dataRow["EDC_REPKEY"]), "", dataRow["EDC_REPKEY"]));
         }
       }
       else if (compExam.Rows.Count > 0 && opConsultDto.Complaints.Length > 0)
@@ -117,9 +117,9 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
         stringBuilder.AppendLine("<tr><td  class='PrintSubTitle'>Chief Complaints</td><td>&nbsp;</td></tr>");
         stringBuilder.AppendLine(string.Concat(new object[3]
         {
-          (object) "<tr><td colspan='2' align='left' style='white-space:normal;' >",
-          (object) HttpUtility.HtmlEncode(opConsultDto.Complaints),
-          (object) "</td></tr>"
+          "<tr><td colspan='2' align='left' style='white-space:normal;' >",
+          HttpUtility.HtmlEncode(opConsultDto.Complaints),
+          "</td></tr>"
         }));
       }
       otherItems.Clear();
@@ -130,8 +130,8 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
       {
         foreach (DataRow dataRow in reviewItems.Rows)
         {
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td align='left' style='white-space:normal;'>", dataRow["DESCRIPTION"]), (object) "</td>")));
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td align='left' style='white-space:normal;'>", (object) EncodeText(dataRow["REMARKS"])), (object) "</td></tr>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td align='left' style='white-space:normal;'>", dataRow["DESCRIPTION"]), "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td align='left' style='white-space:normal;'>", EncodeText(dataRow["REMARKS"])), "</td></tr>")));
         }
       }
       else if (opConsultDto.GeneralExam.Length > 0)
@@ -139,9 +139,9 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
         stringBuilder.AppendLine("<tr><td  class='PrintSubTitle'>General Examination</td><td>&nbsp;</td></tr>");
         stringBuilder.AppendLine(string.Concat(new object[3]
         {
-          (object) "<tr><td style='white-space:normal;'>",
-          (object) HttpUtility.HtmlEncode(opConsultDto.GeneralExam),
-          (object) "</td></tr>"
+          "<tr><td style='white-space:normal;'>",
+          HttpUtility.HtmlEncode(opConsultDto.GeneralExam),
+          "</td></tr>"
         }));
       }
       var physicalItems = emrItemBll.LoadCompExam(Conversions.ToLong(sOpnKey), "6", "", "", "", "", 0);
@@ -151,8 +151,8 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
       {
         foreach (DataRow dataRow in physicalItems.Rows)
         {
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td align='left' style='white-space:normal;'>", dataRow["DESCRIPTION"]), (object) "</td>")));
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td align='left' style='white-space:normal;'>", (object) EncodeText(dataRow["REMARKS"])), (object) "</td></tr>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td align='left' style='white-space:normal;'>", dataRow["DESCRIPTION"]), "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td align='left' style='white-space:normal;'>", EncodeText(dataRow["REMARKS"])), "</td></tr>")));
         }
       }
       else if (opConsultDto.LocalExam.Length > 0)
@@ -160,9 +160,9 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
         stringBuilder.AppendLine("<tr><td class='PrintSubTitle'>Local Examination</td></tr>");
         stringBuilder.AppendLine(string.Concat(new object[3]
         {
-          (object) "<tr><td colspan='2' style='white-space:normal;'>",
-          (object) HttpUtility.HtmlEncode(opConsultDto.LocalExam),
-          (object) "</td></tr>"
+          "<tr><td colspan='2' style='white-space:normal;'>",
+          HttpUtility.HtmlEncode(opConsultDto.LocalExam),
+          "</td></tr>"
         }));
       }
       if (Operators.CompareString(opConsultDto.SpecialComments.Trim(), "", false) != 0 & (Operators.CompareString(opConsultDto.HideSplComment, "N", false) == 0 | Operators.CompareString(this.Request["Docode"], opConsultDto.DoctorCode, false) == 0))
@@ -173,9 +173,9 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
         comments = comments.Replace("\n", "<br>");
         stringBuilder.AppendLine(string.Concat(new object[3]
         {
-          (object) "<tr><td align='left' colspan='2' style='white-space:normal;word-break:break-word;width:100%;'>",
-          (object) comments,
-          (object) "</td></tr>"
+          "<tr><td align='left' colspan='2' style='white-space:normal;word-break:break-word;width:100%;'>",
+          comments,
+          "</td></tr>"
         }));
       }
       stringBuilder.AppendLine("</table>");
@@ -190,21 +190,21 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
       foreach (DataRow dataRow in diagnoses.Select("", "ICD_LEVEL"))
       {
         stringBuilder.AppendLine("    <tr>");
-        if (Conversions.ToBoolean(Operators.AndObject(Operators.CompareObjectEqual(dataRow["ICD_LEVEL"], (object) 2, false), (object) !secondaryShown)))
+        if (Conversions.ToBoolean(Operators.AndObject(Operators.CompareObjectEqual(dataRow["ICD_LEVEL"], 2, false), !secondaryShown)))
         {
           secondaryShown = true;
           stringBuilder.AppendLine("   <td>Secondary Diagnosis </td>");
         }
-        else if (Operators.ConditionalCompareObjectEqual(dataRow["ICD_LEVEL"], (object) 1, false))
+        else if (Operators.ConditionalCompareObjectEqual(dataRow["ICD_LEVEL"], 1, false))
           stringBuilder.AppendLine("   <td>Principal Diagnosis </td>");
         else
           stringBuilder.AppendLine("   <td>&nbsp;</td>");
         string diagnosisSuffix = "";
         stringBuilder.AppendLine("<td style='white-space:normal;'>");
-        if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["ICD_TYPE"])) && Operators.ConditionalCompareObjectEqual(dataRow["ICD_TYPE"], (object) 1, false))
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<b>? ", dataRow["ICD_CODE"]), (object) "</b> - "), dataRow["ICD_DESC"]), (object) diagnosisSuffix), (object) "</td></tr>")));
+        if (!Information.IsDBNull(dataRow["ICD_TYPE"]) && Operators.ConditionalCompareObjectEqual(dataRow["ICD_TYPE"], 1, false))
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("<b>? ", dataRow["ICD_CODE"]), "</b> - "), dataRow["ICD_DESC"]), diagnosisSuffix), "</td></tr>")));
         else
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<b>", dataRow["ICD_CODE"]), (object) "</b> - "), dataRow["ICD_DESC"]), (object) diagnosisSuffix), (object) "</td></tr>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("<b>", dataRow["ICD_CODE"]), "</b> - "), dataRow["ICD_DESC"]), diagnosisSuffix), "</td></tr>")));
       }
       if (diagnoses.Rows.Count > 0 | opConsultDto.OtherDiagnosis.Trim().Length > 0)
       {
@@ -214,9 +214,9 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
           stringBuilder.AppendLine("   <td style='width:20%;' >Other Diagnosis </td>");
           stringBuilder.AppendLine(string.Concat(new object[3]
           {
-            (object) "<td style='white-space:normal;width:80%;'> ",
-            (object) HttpUtility.HtmlEncode(opConsultDto.OtherDiagnosis.Trim()),
-            (object) "</td></tr>"
+            "<td style='white-space:normal;width:80%;'> ",
+            HttpUtility.HtmlEncode(opConsultDto.OtherDiagnosis.Trim()),
+            "</td></tr>"
           }));
         }
         stringBuilder.AppendLine("</table>");
@@ -235,17 +235,17 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
       }
       foreach (DataRow dataRow in pastMedical.Rows)
       {
-        stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td align='left'>", dataRow["DESCRIPTION"]), (object) " "), Interaction.IIf(Conversion.Val(RuntimeHelpers.GetObjectValue(dataRow["Period"])) > 0.0, Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "(", dataRow["Period"]), (object) " "), (object) GetPeriodType((EMRItemDto.PeriodTypes) Conversions.ToInteger(dataRow["PERIODTYPE"]))), (object) ")"), (object) "")), (object) "</td>")));
-        stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td align='left' style='white-space:pre-wrap;'>", (object) EncodeText(dataRow["REMARKS"])), (object) "</td></tr>")));
+        stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td align='left'>", dataRow["DESCRIPTION"]), " "), Interaction.IIf(Conversion.Val(dataRow["Period"]) > 0.0, Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("(", dataRow["Period"]), " "), GetPeriodType((EMRItemDto.PeriodTypes) Conversions.ToInteger(dataRow["PERIODTYPE"]))), ")"), "")), "</td>")));
+        stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td align='left' style='white-space:pre-wrap;'>", EncodeText(dataRow["REMARKS"])), "</td></tr>")));
       }
       if (opConsultDto.PastMedicalHistory.Length > 0)
       {
         stringBuilder.AppendLine("<tr><td align='left'>Others</td>");
         stringBuilder.AppendLine(string.Concat(new object[3]
         {
-          (object) "<td align='left' style='white-space:pre-wrap;'>",
-          (object) HttpUtility.HtmlEncode(opConsultDto.PastMedicalHistory),
-          (object) "</td></tr>"
+          "<td align='left' style='white-space:pre-wrap;'>",
+          HttpUtility.HtmlEncode(opConsultDto.PastMedicalHistory),
+          "</td></tr>"
         }));
       }
       if (pastMedical.Rows.Count > 0 | opConsultDto.PastMedicalHistory.Length > 0)
@@ -264,8 +264,8 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
       }
       foreach (DataRow dataRow in pastSurgical.Rows)
       {
-        stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td align='left'>", dataRow["DESCRIPTION"]), (object) " "), Interaction.IIf(Conversion.Val(RuntimeHelpers.GetObjectValue(dataRow["Period"])) > 0.0, Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "(", dataRow["Period"]), (object) " "), (object) GetPeriodType((EMRItemDto.PeriodTypes) Conversions.ToInteger(dataRow["PERIODTYPE"]))), (object) ")"), (object) "")), (object) "</td>")));
-        stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td align='left' style='white-space:pre-wrap;'>", (object) EncodeText(dataRow["REMARKS"])), (object) "</td></tr>")));
+        stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td align='left'>", dataRow["DESCRIPTION"]), " "), Interaction.IIf(Conversion.Val(dataRow["Period"]) > 0.0, Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("(", dataRow["Period"]), " "), GetPeriodType((EMRItemDto.PeriodTypes) Conversions.ToInteger(dataRow["PERIODTYPE"]))), ")"), "")), "</td>")));
+        stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td align='left' style='white-space:pre-wrap;'>", EncodeText(dataRow["REMARKS"])), "</td></tr>")));
       }
       if (pastSurgical.Rows.Count > 0)
         stringBuilder.AppendLine("</table>");
@@ -283,8 +283,8 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
       }
       foreach (DataRow dataRow in socialHistory.Rows)
       {
-        stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td align='left'>", dataRow["DESCRIPTION"]), (object) " "), Interaction.IIf(Conversion.Val(RuntimeHelpers.GetObjectValue(dataRow["Period"])) > 0.0, Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "(", dataRow["Period"]), (object) " "), (object) GetPeriodType((EMRItemDto.PeriodTypes) Conversions.ToInteger(dataRow["PERIODTYPE"]))), (object) ")"), (object) "")), (object) "</td>")));
-        stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td align='left' style='white-space:pre-wrap;'>", (object) EncodeText(dataRow["REMARKS"])), (object) "</td></tr>")));
+        stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td align='left'>", dataRow["DESCRIPTION"]), " "), Interaction.IIf(Conversion.Val(dataRow["Period"]) > 0.0, Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("(", dataRow["Period"]), " "), GetPeriodType((EMRItemDto.PeriodTypes) Conversions.ToInteger(dataRow["PERIODTYPE"]))), ")"), "")), "</td>")));
+        stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td align='left' style='white-space:pre-wrap;'>", EncodeText(dataRow["REMARKS"])), "</td></tr>")));
       }
       if (socialHistory.Rows.Count > 0)
         stringBuilder.AppendLine("</table>");
@@ -301,24 +301,24 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
           foreach (DataRow vitalRow in vitals.Rows)
           {
             stringBuilder.AppendLine("<tr><th colspan='2' style='background-color: #CFCFCF;padding: 5px;color: black;text-align:left;'>" + new ClassDbFunctions().GetDateString(Conversions.ToDate(vitalRow["ENT_DATE"]), "dd/MM/yyyy hh:mm:ss tt") + "</th></tr>");
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["TEMPERATURE"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr ><td style='background-color: #E7E4E4;'>Temperature</td><td> <b> ", vitalRow["TEMPERATURE"]), (object) "<sup> O</sup> "), Interaction.IIf(Operators.CompareString(hospitalSettingsDto.DefaultUnitOfTemp, "F", false) == 0, (object) "F", (object) "C")), (object) "</b></td></tr>") : ""));
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["PULSE"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Pulse</td><td>  <b> ", vitalRow["PULSE"]), (object) "/min </b></td></tr>") : ""));
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["RESPIRATION"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Respiration</td><td>  <b> ", vitalRow["RESPIRATION"]), (object) "/min </b></td></tr>") : ""));
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["SBP"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Blood Pressure</td><td>  <b> ", vitalRow["SBP"]), (object) " / "), vitalRow["DBP"]), (object) " mm Hg </b></td></tr>") : ""));
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["WEIGHT"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Weight</td><td>  <b> ", vitalRow["WEIGHT"]), (object) " kg </b></td></tr>") : ""));
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["HEIGHT"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Height</td><td>  <b> ", vitalRow["HEIGHT"]), (object) " cm </b></td></tr>") : ""));
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["BMI"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>BMI</td><td>  <b> ", vitalRow["BMI"]), (object) " kg/m<sup>2</sup> </b></td></tr>") : ""));
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["BSA"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>BSA</td><td>  <b> ", vitalRow["BSA"]), (object) " m<sup>2</sup> </b></td></tr>") : ""));
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["HR"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>HR</td><td>  <b> ", vitalRow["HR"]), (object) "/min </b></td></tr>") : ""));
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["HEADC"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Head Circum</td><td>  <b> ", vitalRow["HEADC"]), (object) " cm </b></td></tr>") : ""));
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["BIRTHWEIGHT"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Birth Weight</td><td>  <b> ", vitalRow["BIRTHWEIGHT"]), (object) " kg </b></td></tr>") : ""));
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["WAISTC"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Waist Circum</td><td>  <b> ", vitalRow["WAISTC"]), (object) " cm </b></td></tr>") : ""));
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["HIPC"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Hip Circum</td><td>  <b> ", vitalRow["HIPC"]), (object) " cm </b></td></tr>") : ""));
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["MIDARMC"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Mid-Arm Circum</td><td>  <b> ", vitalRow["MIDARMC"]), (object) " cm </b></td></tr>") : ""));
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["HEADNECKC"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Head Neck Circum</td><td>  <b> ", vitalRow["HEADNECKC"]), (object) " cm </b></td></tr>") : ""));
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["SPO2"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>SpO<sub>2</sub></td><td>  <b> ", vitalRow["SPO2"]), (object) " % </b></td></tr>") : ""));
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["CRT"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>CRT</td><td>  <b>", vitalRow["CRT"]), (object) " sec </b></td></tr>") : ""));
-            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["BGLEVEL"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>BG Level</td><td>  <b>", vitalRow["BGLEVEL"]), (object) " mg/dl </b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["TEMPERATURE"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("<tr ><td style='background-color: #E7E4E4;'>Temperature</td><td> <b> ", vitalRow["TEMPERATURE"]), "<sup> O</sup> "), Interaction.IIf(Operators.CompareString(hospitalSettingsDto.DefaultUnitOfTemp, "F", false) == 0, "F", "C")), "</b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["PULSE"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Pulse</td><td>  <b> ", vitalRow["PULSE"]), "/min </b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["RESPIRATION"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Respiration</td><td>  <b> ", vitalRow["RESPIRATION"]), "/min </b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["SBP"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Blood Pressure</td><td>  <b> ", vitalRow["SBP"]), " / "), vitalRow["DBP"]), " mm Hg </b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["WEIGHT"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Weight</td><td>  <b> ", vitalRow["WEIGHT"]), " kg </b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["HEIGHT"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Height</td><td>  <b> ", vitalRow["HEIGHT"]), " cm </b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["BMI"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>BMI</td><td>  <b> ", vitalRow["BMI"]), " kg/m<sup>2</sup> </b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["BSA"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>BSA</td><td>  <b> ", vitalRow["BSA"]), " m<sup>2</sup> </b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["HR"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>HR</td><td>  <b> ", vitalRow["HR"]), "/min </b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["HEADC"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Head Circum</td><td>  <b> ", vitalRow["HEADC"]), " cm </b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["BIRTHWEIGHT"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Birth Weight</td><td>  <b> ", vitalRow["BIRTHWEIGHT"]), " kg </b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["WAISTC"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Waist Circum</td><td>  <b> ", vitalRow["WAISTC"]), " cm </b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["HIPC"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Hip Circum</td><td>  <b> ", vitalRow["HIPC"]), " cm </b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["MIDARMC"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Mid-Arm Circum</td><td>  <b> ", vitalRow["MIDARMC"]), " cm </b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["HEADNECKC"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Head Neck Circum</td><td>  <b> ", vitalRow["HEADNECKC"]), " cm </b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["SPO2"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>SpO<sub>2</sub></td><td>  <b> ", vitalRow["SPO2"]), " % </b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["CRT"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>CRT</td><td>  <b>", vitalRow["CRT"]), " sec </b></td></tr>") : ""));
+            stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(vitalRow["BGLEVEL"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>BG Level</td><td>  <b>", vitalRow["BGLEVEL"]), " mg/dl </b></td></tr>") : ""));
             stringBuilder.AppendLine(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["PAINSCORE"])) != 0.0 ? "<tr><td style='background-color: #E7E4E4;'>Pain Score</td><td>  <b>" + Strings.Format(vitalRow["PAINSCORE"], "0") + " </b></td></tr>" : "");
             stringBuilder.AppendLine(Conversion.Val(RuntimeHelpers.GetObjectValue(vitalRow["EWS"])) != 0.0 ? "<tr><td style='background-color: #E7E4E4;'>EWS</td><td>  <b>" + Strings.Format(vitalRow["EWS"], "0") + " </b></td></tr>" : "");
           }
@@ -332,24 +332,24 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
         stringBuilder.AppendLine("<table class='TableData' style='width:100%;border:1px solid #999494;color:black;' id='tblVitals' cellspacing='0' cellpadding='0'>");
         stringBuilder.AppendLine("<tr><th colspan='2' style='color:#fff;background-color: #999494;padding: 5px;'>Last Vitals</th></tr>");
         stringBuilder.AppendLine("<tr><th colspan='2' style='background-color: #CFCFCF;padding: 5px;color: black;'>" + new GenFunction().GetDateString(Conversions.ToDate(lastVitals["ENT_DATE"]), "dd/MM/yyyy hh:mm:ss tt") + "</th></tr>");
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["TEMPERATURE"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Temperature</td><td> <b> ", lastVitals["TEMPERATURE"]), (object) "<sup> O</sup>"), Interaction.IIf(Operators.CompareString(hospitalSettingsDto.DefaultUnitOfTemp, "F", false) == 0, (object) "F", (object) "C")), (object) " </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["PULSE"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Pulse</td><td>  <b> ", lastVitals["PULSE"]), (object) "/min </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["RESPIRATION"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Respiration</td><td>  <b> ", lastVitals["RESPIRATION"]), (object) "/min </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["SBP"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Blood Pressure</td><td>  <b> ", lastVitals["SBP"]), (object) " / "), lastVitals["DBP"]), (object) " mm Hg </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["WEIGHT"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Weight</td><td>  <b> ", lastVitals["WEIGHT"]), (object) " kg </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["HEIGHT"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Height</td><td>  <b> ", lastVitals["HEIGHT"]), (object) " cm </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["BMI"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>BMI</td><td>  <b> ", lastVitals["BMI"]), (object) " kg/m<sup>2</sup> </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["BSA"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>BSA</td><td>  <b> ", lastVitals["BSA"]), (object) " m<sup>2</sup> </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["HR"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>HR</td><td>  <b> ", lastVitals["HR"]), (object) "/min </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["HEADC"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Head Circum</td><td>  <b> ", lastVitals["HEADC"]), (object) " cm </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["BIRTHWEIGHT"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Birth Weight</td><td>  <b> ", lastVitals["BIRTHWEIGHT"]), (object) " kg </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["WAISTC"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Waist Circum</td><td>  <b> ", lastVitals["WAISTC"]), (object) " cm </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["HIPC"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Hip Circum</td><td>  <b> ", lastVitals["HIPC"]), (object) " cm </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["MIDARMC"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Mid-arm Circumference</td><td>  <b> ", lastVitals["MIDARMC"]), (object) " cm </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["HEADNECKC"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>Head Neck Circumference</td><td>  <b> ", lastVitals["HEADNECKC"]), (object) " cm </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["SPO2"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>SpO<sub>2</sub></td><td>  <b> ", lastVitals["SPO2"]), (object) " % </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["CRT"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>CRT</td><td>  <b>", lastVitals["CRT"]), (object) " sec </b></td></tr>") : ""));
-        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["BGLEVEL"])) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td style='background-color: #E7E4E4;'>BG Level</td><td>  <b>", lastVitals["BGLEVEL"]), (object) " mg/dl </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["TEMPERATURE"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Temperature</td><td> <b> ", lastVitals["TEMPERATURE"]), "<sup> O</sup>"), Interaction.IIf(Operators.CompareString(hospitalSettingsDto.DefaultUnitOfTemp, "F", false) == 0, "F", "C")), " </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["PULSE"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Pulse</td><td>  <b> ", lastVitals["PULSE"]), "/min </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["RESPIRATION"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Respiration</td><td>  <b> ", lastVitals["RESPIRATION"]), "/min </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["SBP"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Blood Pressure</td><td>  <b> ", lastVitals["SBP"]), " / "), lastVitals["DBP"]), " mm Hg </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["WEIGHT"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Weight</td><td>  <b> ", lastVitals["WEIGHT"]), " kg </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["HEIGHT"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Height</td><td>  <b> ", lastVitals["HEIGHT"]), " cm </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["BMI"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>BMI</td><td>  <b> ", lastVitals["BMI"]), " kg/m<sup>2</sup> </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["BSA"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>BSA</td><td>  <b> ", lastVitals["BSA"]), " m<sup>2</sup> </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["HR"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>HR</td><td>  <b> ", lastVitals["HR"]), "/min </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["HEADC"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Head Circum</td><td>  <b> ", lastVitals["HEADC"]), " cm </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["BIRTHWEIGHT"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Birth Weight</td><td>  <b> ", lastVitals["BIRTHWEIGHT"]), " kg </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["WAISTC"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Waist Circum</td><td>  <b> ", lastVitals["WAISTC"]), " cm </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["HIPC"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Hip Circum</td><td>  <b> ", lastVitals["HIPC"]), " cm </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["MIDARMC"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Mid-arm Circumference</td><td>  <b> ", lastVitals["MIDARMC"]), " cm </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["HEADNECKC"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>Head Neck Circumference</td><td>  <b> ", lastVitals["HEADNECKC"]), " cm </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["SPO2"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>SpO<sub>2</sub></td><td>  <b> ", lastVitals["SPO2"]), " % </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["CRT"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>CRT</td><td>  <b>", lastVitals["CRT"]), " sec </b></td></tr>") : ""));
+        stringBuilder.AppendLine(Conversions.ToString(Conversion.Val(lastVitals["BGLEVEL"]) != 0.0 ? Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td style='background-color: #E7E4E4;'>BG Level</td><td>  <b>", lastVitals["BGLEVEL"]), " mg/dl </b></td></tr>") : ""));
         stringBuilder.AppendLine(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["PAINSCORE"])) != 0.0 ? "<tr><td style='background-color: #E7E4E4;'>Pain Score</td><td>  <b>" + Strings.Format(lastVitals["PAINSCORE"], "0") + " </b></td></tr>" : "");
         stringBuilder.AppendLine(Conversion.Val(RuntimeHelpers.GetObjectValue(lastVitals["EWS"])) != 0.0 ? "<tr><td style='background-color: #E7E4E4;'>EWS</td><td>  <b>" + Strings.Format(lastVitals["EWS"], "0") + " </b></td></tr>" : "");
         stringBuilder.AppendLine("</table>");
@@ -378,8 +378,8 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
           ++serialNo;
           stringBuilder.AppendLine("<tr>");
           stringBuilder.AppendLine("<td class='TableData' >" + Conversions.ToString(serialNo) + "</td>");
-          if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["IsFutureRequest"])) && Operators.ConditionalCompareObjectEqual(dataRow["IsFutureRequest"], (object) "true", false) && !Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["FutureDate"])))
-            stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) ("<td class='TableData' style='text-align:left;'><div style='white-space:pre-wrap;min-width:250px;word-break: break-word;'>" + Strings.StrConv(Conversions.ToString(dataRow["Description"]), VbStrConv.ProperCase, 0) + "<span style='color:red;'> (Requested for "), dataRow["FutureDate"]), (object) ")</span></div></td>")));
+          if (!Information.IsDBNull(dataRow["IsFutureRequest"]) && Operators.ConditionalCompareObjectEqual(dataRow["IsFutureRequest"], "true", false) && !Information.IsDBNull(dataRow["FutureDate"]))
+            stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(("<td class='TableData' style='text-align:left;'><div style='white-space:pre-wrap;min-width:250px;word-break: break-word;'>" + Strings.StrConv(Conversions.ToString(dataRow["Description"]), VbStrConv.ProperCase, 0) + "<span style='color:red;'> (Requested for "), dataRow["FutureDate"]), ")</span></div></td>")));
           else
             stringBuilder.AppendLine("<td class='TableData' style='text-align:left;white-space: pre-wrap;'>" + Strings.StrConv(Conversions.ToString(dataRow["Description"]), VbStrConv.ProperCase, 0) + "</td>");
           stringBuilder.AppendLine("<td class='TableData' ><div style='white-space:pre-wrap;'>" + dataRow["CPT"] + "</div></td>");
@@ -419,7 +419,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
         foreach (DataRow dataRow in radiologyOrders.Rows)
         {
           ++radiologySerialNo;
-          if (Conversions.ToBoolean(Operators.AndObject(Operators.CompareObjectNotEqual((object) visitDate, dataRow["vsd_date"], false), (object) !futureHeaderShown)))
+          if (Conversions.ToBoolean(Operators.AndObject(Operators.CompareObjectNotEqual(visitDate, dataRow["vsd_date"], false), !futureHeaderShown)))
           {
             stringBuilder.AppendLine("<tr>");
             stringBuilder.AppendLine("<td colspan='8' style='font-weight:bold;'>Future Orders</td>");
@@ -428,14 +428,14 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
           }
           stringBuilder.AppendLine("<tr>");
           stringBuilder.AppendLine("<td>" + Conversions.ToString(radiologySerialNo) + "</td>");
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td>", dataRow["cpt_code"]), (object) "</td>")));
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td style='white-space:pre-wrap;word-break: break-all;' ><label class='GraphTd'>", dataRow["Organs"]), (object) "</label>")));
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<br/><b>CPT Desc :</b>", dataRow["pdc_desc"]), (object) "</td>")));
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td>", dataRow["Direction"]), (object) "</td>")));
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td style='display:none;'>", dataRow["TotalView"]), (object) "</td>")));
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td style='white-space:pre-wrap;word-break: break-all;' class='GraphTd'>", (object) EncodeText(dataRow["ClinicalInfo"])), (object) "</td>")));
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td style='white-space:pre-wrap;word-break: break-all;' class='GraphTd'>", (object) EncodeText(Interaction.IIf(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["Instructions"])), (object) "", RuntimeHelpers.GetObjectValue(dataRow["Instructions"])))), (object) "</td>")));
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td style='text-align:right;display:none;'>", dataRow["PDN_RATE"]), (object) "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td>", dataRow["cpt_code"]), "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='white-space:pre-wrap;word-break: break-all;' ><label class='GraphTd'>", dataRow["Organs"]), "</label>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<br/><b>CPT Desc :</b>", dataRow["pdc_desc"]), "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td>", dataRow["Direction"]), "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='display:none;'>", dataRow["TotalView"]), "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='white-space:pre-wrap;word-break: break-all;' class='GraphTd'>", EncodeText(dataRow["ClinicalInfo"])), "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='white-space:pre-wrap;word-break: break-all;' class='GraphTd'>", EncodeText(Interaction.IIf(Information.IsDBNull(dataRow["Instructions"]), "", dataRow["Instructions"]))), "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right;display:none;'>", dataRow["PDN_RATE"]), "</td>")));
           stringBuilder.AppendLine("</tr>");
         }
         stringBuilder.AppendLine("</table>");
@@ -477,17 +477,17 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
           dosage = !Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["Dosage"])) ? Conversion.Val(RuntimeHelpers.GetObjectValue(dataRow["Dosage"])) : 0.0;
           stringBuilder.AppendLine("<tr>");
           stringBuilder.AppendLine("<td class='TableData'>" + Conversions.ToString(serialNo) + "</td>");
-          if (doctorSettingsDto.EnableDuplicatePrescription && Operators.ConditionalCompareObjectEqual(dataRow["DISCMEDICINE"], (object) "Y", false))
+          if (doctorSettingsDto.EnableDuplicatePrescription && Operators.ConditionalCompareObjectEqual(dataRow["DISCMEDICINE"], "Y", false))
             stringBuilder.AppendLine("<td class='TableData' style='white-space:pre-wrap;'>" + Strings.StrConv(Conversions.ToString(dataRow["GenericName"]), VbStrConv.ProperCase, 0) + " (" + Strings.StrConv(Conversions.ToString(dataRow["MedicineName"]), VbStrConv.ProperCase, 0) + ")<span style='color:red;'>(Discharge medicine)</span></td>");
           else
             stringBuilder.AppendLine("<td class='TableData' style='white-space:pre-wrap;'>" + Strings.StrConv(Conversions.ToString(dataRow["GenericName"]), VbStrConv.ProperCase, 0) + " (" + Strings.StrConv(Conversions.ToString(dataRow["MedicineName"]), VbStrConv.ProperCase, 0) + ")</td>");
-          if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["MultipleFreq"])) && Operators.ConditionalCompareObjectEqual(dataRow["MultipleFreq"], (object) "true", false))
+          if (!Information.IsDBNull(dataRow["MultipleFreq"]) && Operators.ConditionalCompareObjectEqual(dataRow["MultipleFreq"], "true", false))
           {
             DataRow[] dosageRows;
-            if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["ExternalMedicine"])) && Operators.ConditionalCompareObjectEqual(dataRow["ExternalMedicine"], (object) "Y", false))
-              dosageRows = multiDosage.Select(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "ExtMedCode='", dataRow["ExternalMedicineCode"]), (object) "'")), "");
+            if (!Information.IsDBNull(dataRow["ExternalMedicine"]) && Operators.ConditionalCompareObjectEqual(dataRow["ExternalMedicine"], "Y", false))
+              dosageRows = multiDosage.Select(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("ExtMedCode='", dataRow["ExternalMedicineCode"]), "'")), "");
             else
-              dosageRows = multiDosage.Select(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "ItemCode='", dataRow["ItemCode"]), (object) "'  AND VSNORDER='"), dataRow["Slno"]), (object) "'")), "");
+              dosageRows = multiDosage.Select(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("ItemCode='", dataRow["ItemCode"]), "'  AND VSNORDER='"), dataRow["Slno"]), "'")), "");
             string frequencyText = "";
             string dosageText = "";
             bool showDosage = true;
@@ -498,27 +498,27 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
               foreach (DataRow dosageRow in dosageRows)
               {
                 string periodCode = "";
-                if (Operators.ConditionalCompareObjectEqual(dosageRow[8], (object) "Days", false))
+                if (Operators.ConditionalCompareObjectEqual(dosageRow[8], "Days", false))
                   periodCode = "D";
-                else if (Operators.ConditionalCompareObjectEqual(dosageRow[8], (object) "Months", false))
+                else if (Operators.ConditionalCompareObjectEqual(dosageRow[8], "Months", false))
                   periodCode = "M";
-                else if (Operators.ConditionalCompareObjectEqual(dosageRow[8], (object) "Hours", false))
+                else if (Operators.ConditionalCompareObjectEqual(dosageRow[8], "Hours", false))
                   periodCode = "H";
-                else if (Operators.ConditionalCompareObjectEqual(dosageRow[8], (object) "Weeks", false))
+                else if (Operators.ConditionalCompareObjectEqual(dosageRow[8], "Weeks", false))
                   periodCode = "W";
                 if (dosageIndex == 0)
                 {
-                  frequencyText = Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(dosageRow[7], (object) " "), dosageRow[4]), (object) "  "), (object) periodCode));
+                  frequencyText = Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(dosageRow[7], " "), dosageRow[4]), "  "), periodCode));
                   if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dosageRow[12])))
-                    frequencyText = Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) (frequencyText + " ("), dosageRow[12]), (object) ")"), (object) "<br/>"));
+                    frequencyText = Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(frequencyText + " (", dosageRow[12]), ")"), "<br/>"));
                   else
                     frequencyText += "<br/>";
                 }
                 else
                 {
-                  frequencyText = Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) frequencyText, dosageRow[7]), (object) "  "), dosageRow[4]), (object) "  "), (object) periodCode));
+                  frequencyText = Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(frequencyText, dosageRow[7]), "  "), dosageRow[4]), "  "), periodCode));
                   if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dosageRow[12])))
-                    frequencyText = Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) (frequencyText + " ("), dosageRow[12]), (object) ")"), (object) "<br/>"));
+                    frequencyText = Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(frequencyText + " (", dosageRow[12]), ")"), "<br/>"));
                   else
                     frequencyText += "<br/>";
                 }
@@ -530,13 +530,13 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
                   hasDosage = true;
                   showDosage = true;
                 }
-                dosageText = Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) dosageText, dosageRow[3]), (object) " "), (object) Strings.StrConv(Conversions.ToString(Interaction.IIf(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["UOM"])), (object) "", RuntimeHelpers.GetObjectValue(dataRow["UOM"]))), VbStrConv.ProperCase, 0)), (object) "<br/>"));
+                dosageText = Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(dosageText, dosageRow[3]), " "), Strings.StrConv(Conversions.ToString(Interaction.IIf(Information.IsDBNull(dataRow["UOM"]), "", dataRow["UOM"])), VbStrConv.ProperCase, 0)), "<br/>"));
               }
             }
             if (showDosage)
               stringBuilder.AppendLine("<td class='TableData'>" + dosageText + "</td>");
             else if (dosage != 0.0)
-              stringBuilder.AppendLine("<td class='TableData'>" + Conversions.ToString(dosage) + " " + Strings.StrConv(Conversions.ToString(Interaction.IIf(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["UOM"])), (object) "", RuntimeHelpers.GetObjectValue(dataRow["UOM"]))), VbStrConv.ProperCase, 0) + "</td>");
+              stringBuilder.AppendLine("<td class='TableData'>" + Conversions.ToString(dosage) + " " + Strings.StrConv(Conversions.ToString(Interaction.IIf(Information.IsDBNull(dataRow["UOM"]), "", dataRow["UOM"])), VbStrConv.ProperCase, 0) + "</td>");
             else
               stringBuilder.AppendLine("<td class='TableData'></td>");
             stringBuilder.AppendLine("<td class='TableData'>" + frequencyText + "</td>");
@@ -548,18 +548,18 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
             else
               dosage = 0.0;
             if (dosage != 0.0)
-              stringBuilder.AppendLine("<td class='TableData'>" + Conversions.ToString(dosage) + " " + Strings.StrConv(Conversions.ToString(Interaction.IIf(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["UOM"])), (object) "", RuntimeHelpers.GetObjectValue(dataRow["UOM"]))), VbStrConv.ProperCase, 0) + "</td>");
+              stringBuilder.AppendLine("<td class='TableData'>" + Conversions.ToString(dosage) + " " + Strings.StrConv(Conversions.ToString(Interaction.IIf(Information.IsDBNull(dataRow["UOM"]), "", dataRow["UOM"])), VbStrConv.ProperCase, 0) + "</td>");
             else
               stringBuilder.AppendLine("<td class='TableData'></td>");
-            stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td class='TableData'>", Interaction.IIf(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["Frequency"])), (object) "", RuntimeHelpers.GetObjectValue(dataRow["Frequency"]))), (object) "</td>")));
+            stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td class='TableData'>", Interaction.IIf(Information.IsDBNull(dataRow["Frequency"]), "", dataRow["Frequency"])), "</td>")));
           }
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td class='TableData'>", Interaction.IIf(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["Route"])), (object) "", RuntimeHelpers.GetObjectValue(dataRow["Route"]))), (object) "</td>")));
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td class='TableData'>", Interaction.IIf(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["Period"])), (object) "", RuntimeHelpers.GetObjectValue(dataRow["Period"]))), (object) " "), Interaction.IIf(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["PeriodTypeDesc"])), (object) "", RuntimeHelpers.GetObjectValue(dataRow["PeriodTypeDesc"]))), (object) "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td class='TableData'>", Interaction.IIf(Information.IsDBNull(dataRow["Route"]), "", dataRow["Route"])), "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("<td class='TableData'>", Interaction.IIf(Information.IsDBNull(dataRow["Period"]), "", dataRow["Period"])), " "), Interaction.IIf(Information.IsDBNull(dataRow["PeriodTypeDesc"]), "", dataRow["PeriodTypeDesc"])), "</td>")));
           remarks = "";
           if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["Remarks"])))
             remarks = HttpUtility.HtmlEncode(Strings.StrConv(Conversions.ToString(dataRow["Remarks"]), VbStrConv.ProperCase, 0));
           stringBuilder.AppendLine("<td class='TableData'>" + remarks + "</td>");
-          if (Conversions.ToBoolean(Operators.AndObject(Operators.CompareObjectEqual(dataRow["Approval"], (object) 1, false), (object) (Operators.CompareString(this.Request["Page"], "PendingAppr", false) == 0))))
+          if (Conversions.ToBoolean(Operators.AndObject(Operators.CompareObjectEqual(dataRow["Approval"], 1, false), (Operators.CompareString(this.Request["Page"], "PendingAppr", false) == 0))))
             stringBuilder.AppendLine("<td class='TableData'><img src='../img/Approved.png'/>(Approved)</td>");
           else
             stringBuilder.AppendLine("<td class='TableData'></td>");
@@ -593,7 +593,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
       foreach (DataRow dataRow in drugAllergies.Rows)
       {
         stringBuilder.AppendLine("    <tr>");
-        stringBuilder.AppendLine("   <td style='white-space:normal;color: rgb(255, 68, 68);'>" + Conversions.ToString(drugAllergyNo) + ". " + Strings.StrConv(Conversions.ToString(Operators.ConcatenateObject(dataRow["GenericName"], Interaction.IIf(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["MedicineItem"])), (object) "", Operators.ConcatenateObject(Operators.ConcatenateObject((object) " (", dataRow["MedicineItem"]), (object) ") ")))), VbStrConv.ProperCase, 0) + "</td>");
+        stringBuilder.AppendLine("   <td style='white-space:normal;color: rgb(255, 68, 68);'>" + Conversions.ToString(drugAllergyNo) + ". " + Strings.StrConv(Conversions.ToString(Operators.ConcatenateObject(dataRow["GenericName"], Interaction.IIf(Information.IsDBNull(dataRow["MedicineItem"]), "", Operators.ConcatenateObject(Operators.ConcatenateObject(" (", dataRow["MedicineItem"]), ") ")))), VbStrConv.ProperCase, 0) + "</td>");
         stringBuilder.AppendLine("   </tr>");
         ++drugAllergyNo;
       }
@@ -611,7 +611,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
       foreach (DataRow dataRow in otherAllergies.Rows)
       {
         stringBuilder.AppendLine("    <tr>");
-        stringBuilder.AppendLine("   <td style='white-space:normal;color: rgb(255, 68, 68);'>" + Conversions.ToString(otherAllergyNo) + ". " + HttpUtility.HtmlEncode(Strings.StrConv(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(dataRow["ALGYTYPE"], (object) " ("), dataRow["OtherAllergy"]), (object) ") ")), VbStrConv.ProperCase, 0)) + "</td>");
+        stringBuilder.AppendLine("   <td style='white-space:normal;color: rgb(255, 68, 68);'>" + Conversions.ToString(otherAllergyNo) + ". " + HttpUtility.HtmlEncode(Strings.StrConv(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(dataRow["ALGYTYPE"], " ("), dataRow["OtherAllergy"]), ") ")), VbStrConv.ProperCase, 0)) + "</td>");
         stringBuilder.AppendLine("   </tr>");
         ++otherAllergyNo;
       }
@@ -635,8 +635,8 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
       {
         foreach (DataRow dataRow in reportsAndNotes.Rows)
         {
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<tr><td  align='left' style='white-space:normal;'>", dataRow["DESCRIPTION"]), (object) "</td>")));
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td align='left'  style='white-space:normal;'>", (object) EncodeText(dataRow["REMARKS"])), (object) "</td></tr>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<tr><td  align='left' style='white-space:normal;'>", dataRow["DESCRIPTION"]), "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td align='left'  style='white-space:normal;'>", EncodeText(dataRow["REMARKS"])), "</td></tr>")));
         }
       }
       if (reportsAndNotes.Rows.Count > 0)
@@ -718,10 +718,10 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
           ++serialNo;
           stringBuilder.AppendLine("<tr>");
           stringBuilder.AppendLine("<td class='TableData'>" + Conversions.ToString(serialNo) + "</td>");
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td class='TableData'>", dataRow["VREQTODATE"]), (object) "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td class='TableData'>", dataRow["VREQTODATE"]), "</td>")));
           stringBuilder.AppendLine("<td class='TableData'> Dr. " + Strings.StrConv(dataRow["DOCTORTONAME"].ToString(), VbStrConv.ProperCase, 0) + "</td>");
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td class='TableData'>", dataRow["MHC_DESC"]), (object) "</td>")));
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td class='TableData'>", Interaction.IIf(Operators.CompareString(dataRow["VAPPROVALREQ"].ToString(), "Y", false) == 0, (object) "Yes", (object) "")), (object) "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td class='TableData'>", dataRow["MHC_DESC"]), "</td>")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td class='TableData'>", Interaction.IIf(Operators.CompareString(dataRow["VAPPROVALREQ"].ToString(), "Y", false) == 0, "Yes", "")), "</td>")));
           stringBuilder.AppendLine("<td class='TableData'>" + dataRow["VISITTYPE"].ToString() + "</td>");
           if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["VISITREMARKS"])))
           {
@@ -762,7 +762,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
             stringBuilder.AppendLine(Conversions.ToString(RuntimeHelpers.GetObjectValue(dataRow["OND_TIME"])));
           stringBuilder.AppendLine("</td>");
           stringBuilder.AppendLine("<td class='TableData'>");
-          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(RuntimeHelpers.GetObjectValue(dataRow["DOC_NAME"]), (object) "")));
+          stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(dataRow["DOC_NAME"], "")));
           stringBuilder.AppendLine("</td>");
           stringBuilder.AppendLine("<td class='TableData'>");
           if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["ONC_OBSERNOTES"])))
@@ -797,7 +797,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
         stringBuilder.AppendLine("<tr>");
         stringBuilder.AppendLine("<td class='TableData'>" + Conversions.ToString(dischargeNo) + "</td>");
         stringBuilder.AppendLine("<td class='TableData'>");
-        DataTable userWiseDoctors = doctorBll.GetUserWiseDoctors("", Conversions.ToString(Interaction.IIf(!Information.IsDBNull(RuntimeHelpers.GetObjectValue(discharge.Rows[0]["ODC_DOCODE"])), RuntimeHelpers.GetObjectValue(discharge.Rows[0]["ODC_DOCODE"]), (object) "")), "");
+        DataTable userWiseDoctors = doctorBll.GetUserWiseDoctors("", Conversions.ToString(Interaction.IIf(!Information.IsDBNull(discharge.Rows[0]["ODC_DOCODE"]), discharge.Rows[0]["ODC_DOCODE"], "")), "");
         if (userWiseDoctors.Rows.Count > 0 && !Information.IsDBNull(RuntimeHelpers.GetObjectValue(userWiseDoctors.Rows[0]["DocName"])))
           stringBuilder.AppendLine(Conversions.ToString(userWiseDoctors.Rows[0]["DocName"]));
         stringBuilder.AppendLine("</td>");
@@ -807,23 +807,23 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
         stringBuilder.AppendLine("</td>");
         if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(discharge.Rows[0]["ODC_DISTYPE"])))
         {
-          if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], (object) "R", false))
+          if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], "R", false))
             dischargeStatus = "Recovered";
-          else if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], (object) "E", false))
+          else if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], "E", false))
             dischargeStatus = "Expired";
-          else if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], (object) "Q", false))
+          else if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], "Q", false))
             dischargeStatus = "Discharge On Request";
-          else if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], (object) "U", false))
+          else if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], "U", false))
             dischargeStatus = "Unchanged";
-          else if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], (object) "D", false))
+          else if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], "D", false))
             dischargeStatus = "Diagnosis Only";
-          else if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], (object) "A", false))
+          else if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], "A", false))
             dischargeStatus = "Absconded";
-          else if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], (object) "T", false))
+          else if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], "T", false))
             dischargeStatus = "Autopsy";
-          else if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], (object) "H", false))
+          else if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], "H", false))
             dischargeStatus = "Transfer to Other Hospital";
-          else if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], (object) "O", false))
+          else if (Operators.ConditionalCompareObjectEqual(discharge.Rows[0]["ODC_DISTYPE"], "O", false))
             dischargeStatus = "Others";
         }
         stringBuilder.AppendLine("<td class='TableData'>");
@@ -853,36 +853,36 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
           stringBuilder.AppendLine("<div class='TSDashBoard SixtyPerW W98' style='padding-top:2px;'>");
           stringBuilder.AppendLine("<h1 class='PrintSubTitle'><b>Dialysis Request Details</b></h1>");
           stringBuilder.AppendLine("<table class='TableData' style='width:100%;border:none;' cellspacing='0' cellpadding='0'>");
-          cellHtml = Conversions.ToString(!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_STARTDATE"])) ? (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToDate(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_STARTDATE"]).ToString("dd/MM/yyyy", (IFormatProvider) CultureInfo.InvariantCulture) + "</td>") : (object) "");
+          cellHtml = Conversions.ToString(!Information.IsDBNull(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_STARTDATE"]) ? ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToDate(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_STARTDATE"]).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "</td>") : "");
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dialysis Start Date:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
-          cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DFC_DESC"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DFC_DESC"]) + "</td>"));
+          cellHtml = Conversions.ToString(Information.IsDBNull(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DFC_DESC"]) ? "" : ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DFC_DESC"]) + "</td>"));
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dialysis Frequency:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
-          cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPN_DRYWEIGHT"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPN_DRYWEIGHT"]) + "&nbspKg</td>"));
+          cellHtml = Conversions.ToString(Information.IsDBNull(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPN_DRYWEIGHT"]) ? "" : ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPN_DRYWEIGHT"]) + "&nbspKg</td>"));
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dry Weight:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
           if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DTC_CODE"])))
           {
             DataTable dialysisTypes = new DialysisBLL().GetDialysisTypes("");
-            DataRow[] typeRows = dialysisTypes.Select(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "[DTC_CODE]='", dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DTC_CODE"]), (object) "'")));
-            if (!Information.IsNothing((object) typeRows))
+            DataRow[] typeRows = dialysisTypes.Select(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("[DTC_CODE]='", dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DTC_CODE"]), "'")));
+            if (!Information.IsNothing(typeRows))
               cellHtml = typeRows.Count<DataRow>() <= 0 ? string.Empty : typeRows[0]["DTC_DESCRIPTION"].ToString();
-            cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DTC_CODE"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + cellHtml + "</td>"));
+            cellHtml = Conversions.ToString(Information.IsDBNull(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DTC_CODE"]) ? "" : ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + cellHtml + "</td>"));
           }
           else
             cellHtml = string.Empty;
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dialysis Type:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
-          cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DTC_DESC"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DTC_DESC"]) + "</td>"));
+          cellHtml = Conversions.ToString(Information.IsDBNull(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DTC_DESC"]) ? "" : ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DTC_DESC"]) + "</td>"));
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dialyzer Type:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
-          cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPN_DURATION"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPN_DURATION"]) + "&nbspHours</td>"));
+          cellHtml = Conversions.ToString(Information.IsDBNull(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPN_DURATION"]) ? "" : ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPN_DURATION"]) + "&nbspHours</td>"));
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Duration:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
@@ -890,73 +890,73 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Heparin Model:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
-          cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["ACC_DESC"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["ACC_DESC"]) + "</td>"));
+          cellHtml = Conversions.ToString(Information.IsDBNull(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["ACC_DESC"]) ? "" : ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["ACC_DESC"]) + "</td>"));
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Anticoagulation:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
-          cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["ACC_TYPE"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["ACC_TYPE"]) + "</td>"));
+          cellHtml = Conversions.ToString(Information.IsDBNull(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["ACC_TYPE"]) ? "" : ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["ACC_TYPE"]) + "</td>"));
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Anticoagulation Type:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
-          cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DOSAGE"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DOSAGE"]) + "</td>"));
-          if (Operators.CompareString(cellHtml, string.Empty, false) != 0 && Conversions.ToBoolean(Operators.CompareObjectNotEqual(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DOSAGE"], (object) 0, false)))
+          cellHtml = Conversions.ToString(Information.IsDBNull(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DOSAGE"]) ? "" : ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DOSAGE"]) + "</td>"));
+          if (Operators.CompareString(cellHtml, string.Empty, false) != 0 && Conversions.ToBoolean(Operators.CompareObjectNotEqual(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DOSAGE"], 0, false)))
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dosage:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
-          cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_INFUICION"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_INFUICION"]) + "&nbspml/hour</td>"));
-          if (Operators.CompareString(cellHtml, string.Empty, false) != 0 && Conversions.ToBoolean(Operators.CompareObjectNotEqual(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_INFUICION"], (object) 0, false)))
+          cellHtml = Conversions.ToString(Information.IsDBNull(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_INFUICION"]) ? "" : ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_INFUICION"]) + "&nbspml/hour</td>"));
+          if (Operators.CompareString(cellHtml, string.Empty, false) != 0 && Conversions.ToBoolean(Operators.CompareObjectNotEqual(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_INFUICION"], 0, false)))
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Infusion:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
-          cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_PUMPSPEED"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_PUMPSPEED"]) + "&nbspml/s</td>"));
-          if (Operators.CompareString(cellHtml, string.Empty, false) != 0 && Conversions.ToBoolean(Operators.CompareObjectNotEqual(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_PUMPSPEED"], (object) 0, false)))
+          cellHtml = Conversions.ToString(Information.IsDBNull(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_PUMPSPEED"]) ? "" : ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_PUMPSPEED"]) + "&nbspml/s</td>"));
+          if (Operators.CompareString(cellHtml, string.Empty, false) != 0 && Conversions.ToBoolean(Operators.CompareObjectNotEqual(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_PUMPSPEED"], 0, false)))
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Blood Flow Rate:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
-          cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DIALYSATE"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DIALYSATE"]) + "&nbspml/s</td>"));
-          if (Operators.CompareString(cellHtml, string.Empty, false) != 0 && Conversions.ToBoolean(Operators.CompareObjectNotEqual(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DIALYSATE"], (object) 0, false)))
+          cellHtml = Conversions.ToString(Information.IsDBNull(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DIALYSATE"]) ? "" : ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DIALYSATE"]) + "&nbspml/s</td>"));
+          if (Operators.CompareString(cellHtml, string.Empty, false) != 0 && Conversions.ToBoolean(Operators.CompareObjectNotEqual(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRN_DIALYSATE"], 0, false)))
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Dialysate Flow Rate:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
           if (Operators.CompareString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPC_HBV"].ToString(), "Y", false) == 0)
           {
             if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HBV_DATE"])))
-              cellHtml = "<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToDate(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HBV_DATE"]).ToString("dd/MM/yyyy", (IFormatProvider) CultureInfo.InvariantCulture) + "</td>";
+              cellHtml = "<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToDate(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HBV_DATE"]).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "</td>";
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>HBsAg:&nbsp</b>Yes&nbsp&nbsp&nbsp&nbsp</td>" + cellHtml + "</tr>");
           }
           cellHtml = string.Empty;
           if (Operators.CompareString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPC_HCV"].ToString(), "Y", false) == 0)
           {
             if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HCV_DATE"])))
-              cellHtml = "<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToDate(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HCV_DATE"]).ToString("dd/MM/yyyy", (IFormatProvider) CultureInfo.InvariantCulture) + "</td>";
+              cellHtml = "<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToDate(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HCV_DATE"]).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "</td>";
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>HCV:&nbsp</b>Yes&nbsp&nbsp&nbsp&nbsp</td>" + cellHtml + "</tr>");
           }
           cellHtml = string.Empty;
           if (Operators.CompareString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPC_HIV"].ToString(), "Y", false) == 0)
           {
             if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HIV_DATE"])))
-              cellHtml = "<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToDate(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HIV_DATE"]).ToString("dd/MM/yyyy", (IFormatProvider) CultureInfo.InvariantCulture) + "</td>";
+              cellHtml = "<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToDate(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HIV_DATE"]).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "</td>";
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>HIV:&nbsp</b>Yes&nbsp&nbsp&nbsp&nbsp</td>" + cellHtml + "</tr>");
           }
           cellHtml = string.Empty;
           if (Operators.CompareString(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPC_HBSAB"].ToString(), "Y", false) == 0)
           {
             if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HBSAB_DATE"])))
-              cellHtml = "<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToDate(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HBSAB_DATE"]).ToString("dd/MM/yyyy", (IFormatProvider) CultureInfo.InvariantCulture) + "</td>";
+              cellHtml = "<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + Conversions.ToDate(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DPD_HBSAB_DATE"]).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "</td>";
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>HBsAb:&nbsp</b>Yes&nbsp&nbsp&nbsp&nbsp</td>" + cellHtml + "</tr>");
           }
           cellHtml = string.Empty;
           if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DVC_PATIENTSTATUS"])))
           {
             object patientStatus = dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["DVC_PATIENTSTATUS"];
-            if (Operators.ConditionalCompareObjectEqual(patientStatus, (object) "N", false))
+            if (Operators.ConditionalCompareObjectEqual(patientStatus, "N", false))
               cellHtml = "Normal";
-            else if (Operators.ConditionalCompareObjectEqual(patientStatus, (object) "A", false))
+            else if (Operators.ConditionalCompareObjectEqual(patientStatus, "A", false))
               cellHtml = "Acute";
-            else if (Operators.ConditionalCompareObjectEqual(patientStatus, (object) "C", false))
+            else if (Operators.ConditionalCompareObjectEqual(patientStatus, "C", false))
               cellHtml = "Chronic";
             cellHtml = "<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + cellHtml + "</td>";
           }
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Patient Status:&nbsp</b></td>" + cellHtml + "</tr>");
           cellHtml = string.Empty;
-          cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRC_REMARK"])) ? (object) "" : (object) ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + EncodeText(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRC_REMARK"]) + "</td>"));
+          cellHtml = Conversions.ToString(Information.IsDBNull(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRC_REMARK"]) ? "" : ("<td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' >" + EncodeText(dialysisRows.AsEnumerable().ElementAtOrDefault<DataRow>(index)["PRC_REMARK"]) + "</td>"));
           if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
             stringBuilder.AppendLine("<tr><td style='height:12px;padding-bottom:8px;'><b>Remarks:&nbsp</b></td>" + cellHtml + "</tr>");
           DataTable patientComorbidities = new DialysisBLL().GetPatientCommorbidities(sPatientNo);
@@ -969,10 +969,10 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
               foreach (DataRow dataRow in patientComorbidities.Rows)
               {
                 DataTable comorbidities = new DialysisBLL().GetCommorbidities();
-                DataRow[] comorbidityRows = comorbidities.Select(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "[CBC_CODE]='", dataRow["CBC_CODE"]), (object) "'")));
-                if (!Information.IsNothing((object) comorbidityRows))
+                DataRow[] comorbidityRows = comorbidities.Select(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("[CBC_CODE]='", dataRow["CBC_CODE"]), "'")));
+                if (!Information.IsNothing(comorbidityRows))
                   cellHtml = comorbidityRows.Count<DataRow>() <= 0 ? string.Empty : comorbidityRows[0]["CBC_DESCRIPTION"].ToString();
-                cellHtml = Conversions.ToString(Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["CBC_CODE"])) ? (object) "" : (object) ("<tr><td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' ><b>" + cellHtml + "&nbsp:</b>&nbspYes</td></tr>"));
+                cellHtml = Conversions.ToString(Information.IsDBNull(dataRow["CBC_CODE"]) ? "" : ("<tr><td style='white-space: pre-wrap;word-wrap: break-word;padding-top:3px;' ><b>" + cellHtml + "&nbsp:</b>&nbspYes</td></tr>"));
                 if (Operators.CompareString(cellHtml, string.Empty, false) != 0)
                   stringBuilder.AppendLine(cellHtml);
               }
@@ -1013,7 +1013,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
         {
           stringBuilder.AppendLine("<tr>");
           if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["EditTime"])))
-            stringBuilder.AppendLine("<td style='text-align: left;'>" + Conversions.ToDate(dataRow["EditTime"]).ToString("dd/MM/yyyy hh:mm:ss tt", (IFormatProvider) CultureInfo.InvariantCulture) + "</td>");
+            stringBuilder.AppendLine("<td style='text-align: left;'>" + Conversions.ToDate(dataRow["EditTime"]).ToString("dd/MM/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + "</td>");
           else
             stringBuilder.AppendLine("<td>&nbsp;</td>");
           if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["FullMedicineName"])))
@@ -1054,7 +1054,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
           else
             stringBuilder.AppendLine("<td>&nbsp;</td>");
           if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(dataRow["GivenTime"])))
-            stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject((object) "<td style='text-align: left;'>", dataRow["GivenTime"]), (object) "</td>")));
+            stringBuilder.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align: left;'>", dataRow["GivenTime"]), "</td>")));
           else
             stringBuilder.AppendLine("<td>&nbsp;</td>");
           stringBuilder.AppendLine("</tr>");
