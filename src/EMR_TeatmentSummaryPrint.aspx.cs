@@ -1667,11 +1667,11 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, System.Web.S
                 {
                     dAdmitDate = DateTime.Today;
                 }
-                dtInv = (DataTable)objInv.LoadInvestigations(0, InvestigationDto.InvestigationType.All, Request["IpNo"], Conversions.ToString(dAdmitDate), Conversions.ToString(DateTime.Today), Request["DoCode"]);
+                dtInv = objInv.LoadInvestigations(0, InvestigationDto.InvestigationType.All, Request["IpNo"], Conversions.ToString(dAdmitDate), Conversions.ToString(DateTime.Today), Request["DoCode"]);
             }
             else
             {
-                dtInv = (DataTable)objInv.LoadInvestigations(Convert.ToInt64(Math.Round(Conversion.Val(sOpnKey))), InvestigationDto.InvestigationType.All, null, null, null, Request["DoCode"]);
+                dtInv = objInv.LoadInvestigations(Convert.ToInt64(Math.Round(Conversion.Val(sOpnKey))), InvestigationDto.InvestigationType.All, null, null, null, Request["DoCode"]);
             }
             if (dtInv.Rows.Count > 0)
             {

@@ -96,7 +96,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
           "</td></tr>"
         }));
       }
-      var allItems = emrItemBll.LoadCompExam(Conversions.ToLong(sOpnKey), (string) null, "", "", "", "", 0);
+      var allItems = emrItemBll.LoadCompExam(Conversions.ToLong(sOpnKey), null, "", "", "", "", 0);
       var otherItems = new DataTable();
       string lastRepKey = "";
       if (allItems.Select("COMPEXAMTYPE not in (1,2,3,4,5,6,7,8,9,10)").Length > 0)
@@ -356,7 +356,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
         stringBuilder.AppendLine("</div>");
       }
       var investigationBll = new InvestigationBLL();
-      var investigations = (DataTable) investigationBll.LoadInvestigations(Convert.ToInt64(Math.Round(Conversion.Val(sOpnKey))), InvestigationDto.InvestigationType.AllInvestigation, this.Request["DoCode"], "");
+      var investigations = investigationBll.LoadInvestigations(Convert.ToInt64(Math.Round(Conversion.Val(sOpnKey))), InvestigationDto.InvestigationType.AllInvestigation, this.Request["DoCode"], "");
       if (investigations.Rows.Count > 0)
       {
         stringBuilder.AppendLine("<table class='TableData  TableDataHover' style='width:100%;'>");
