@@ -221,7 +221,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
         }
         stringBuilder.AppendLine("</table>");
       }
-      var pastMedical = emrItemBll.LoadCompExamByPatientNo(0L, sPatientNo, (EMRItemDto.EMRItemType) Conversions.ToInteger("3"));
+      var pastMedical = emrItemBll.LoadCompExamByPatientNo(0L, sPatientNo, EMRItemDto.EMRItemType.PastMedicalHistory);
       if (pastMedical.Rows.Count > 0 | opConsultDto.PastMedicalHistory.Length > 0)
       {
         stringBuilder.AppendLine(" <table class='TableData' style='width:100%;'>");
@@ -250,7 +250,7 @@ public partial class EMR_TeatmentSummaryPrint : System.Web.UI.Page, IRequiresSes
       }
       if (pastMedical.Rows.Count > 0 | opConsultDto.PastMedicalHistory.Length > 0)
         stringBuilder.AppendLine(" </table>");
-      var pastSurgical = emrItemBll.LoadCompExamByPatientNo(0L, sPatientNo, (EMRItemDto.EMRItemType) Conversions.ToInteger("4"));
+      var pastSurgical = emrItemBll.LoadCompExamByPatientNo(0L, sPatientNo, EMRItemDto.EMRItemType.PastSurgicalHistory);
       if (pastSurgical.Rows.Count > 0)
       {
         stringBuilder.AppendLine(" <table class='TableData' style='width:100%;'>");
